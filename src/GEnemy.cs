@@ -535,9 +535,9 @@ public class GEnemy : GObject
 			m_state	= m_changestate;
 			m_anim.Play(m_aniname);
 		}
-		// At or past BOSS1INTRO, or while m_offwith is set, the health bar timer stops counting
+		// At or past BPause, or while m_offwith is set, the health bar timer stops counting
 		// down.
-		if(GameRuns.m_state >= GameRunsState.BOSS1INTRO || GameRuns.m_offwith != null)
+		if(GameRuns.m_state >= GameRuns.GameState.BPause || GameRuns.m_offwith != null)
 		{
 			return;
 		}
@@ -571,8 +571,8 @@ public class GEnemy : GObject
 
 	void Update ()
 	{
-		// Update stops only strictly past BOSS1INTRO, while OnGUI already stops at BOSS1INTRO.
-		if(GameRuns.m_state > GameRunsState.BOSS1INTRO || m_enabled == false)
+		// Update stops only strictly past BPause, while OnGUI already stops at BPause.
+		if(GameRuns.m_state > GameRuns.GameState.BPause || m_enabled == false)
 			return;
 
 		// Damage and healing are queued by set_damage and add_hp, then applied once per frame

@@ -218,10 +218,10 @@ public class GPlayer : GObject
 
 	void Update()
 	{
-		// Nothing runs while she is down, after the battle leaves PlayBegin, or once the game is
+		// Nothing runs while she is down, after the battle leaves BRun, or once the game is
 		// over; the fail and clear fades in LateUpdate keep running.
 		if (m_state == PlayerState.State_Down) return;
-		if (GameRuns.m_state > GameRuns.State.State_PlayBegin) return;
+		if (GameRuns.m_state > GameRuns.GameState.BRun) return;
 		if (m_gameover > 0) return;
 		// While growing, movement, healing and attacks are suspended. Scale steps through
 		// _scale[0..7], one entry every 0.1 s, so the growth lasts about 0.8 s. Then a 12 s cake

@@ -1304,8 +1304,8 @@ public class GameRuns : GameBasic
 
     void onClickActionSkill(GameObject go)
     {
-        if((int)GPlayer.m_state >= (int)GPlayer.STATE_TYPE.GAMEOVER ||
-		  (int)GPlayer.m_changestate >= (int)GPlayer.STATE_TYPE.GAMEOVER)
+        if((int)GPlayer.m_state >= (int)GPlayer.PlayerState.State_Down ||
+		  (int)GPlayer.m_changestate >= (int)GPlayer.PlayerState.State_Down)
         {
             return;
         }

@@ -67,6 +67,15 @@ public class define
 	public static string KEY_CHAIN = string.Empty;
 	public static int[] _selected_army = new int[5];
 	public static int[] _selected_skill = new int[2];
+	public enum MESSAGELIST { MSG_QUIT_APPLICATION = 110 }
+	public enum ALICEEQUIP { SKILL_POWERUP, SKILL_LIGHTNINGBALL, SKILL_MAX = 7 }
+	public enum ARMYEQUIP { EQUIP_GORILLA, EQUIP_MAX = 10 }
+	public enum HEADEQUIP { EQUIP_NORMAL, EQUIP_MAX = 4 }
+	public enum Aselect_skill { FIRST_SKILL, SECOND_SKILL, MAX_SELECT = 5 }
+	public enum WeaponIdx { weapon_sword, weapon_gun }
+	public enum WeaponLv { weapon_lv1 = 100, weapon_lv2 = 200 }
+	public enum alicechar { cake = 4 }
+	public const int wave_sword = 9, wave_katana = 10, wave_gun = 11, wave_scarlet = 12, wave_skilsword = 13, wave_skilkatana = 14, wave_skilgun = 15, wave_skilhammer = 38, wave_skiltrain = 39, wave_herodie = 44, wave_heroheart = 45, wave_heroskillgrow = 46;
 
 	public const string KEY_MHP				= "CagI_tXHmwoQAhAA";
 	public const string KEY_SATK			= "CagI_tXHmwoQAhAB";
@@ -186,7 +195,7 @@ public class define
 		if (PlayerPrefs.HasKey(KEY_COIN))
 		{
 			string content = PlayerPrefs.GetString(KEY_COIN, string.Empty);
-			content = AESEncryption.AES_decrypt(content);
+			content = AES_Decrypt(content);
 			if (content.Contains("_"))
 			{
 				string[] parts = content.Split('_');
@@ -512,27 +521,27 @@ public class define
 			
 		PlayerPrefs.SetInt(KEY_VERSION, BUILD_VERSION);
 
-		PlayerPrefs.SetString(KEY_REVIEW, AESEncryption.AES_encrypt(strIsReview));
-		PlayerPrefs.SetString(KEY_PROLOGUE, AESEncryption.AES_encrypt(strPurchase));
-		PlayerPrefs.SetString(KEY_DIFF, AESEncryption.AES_encrypt(strDiff));
-		PlayerPrefs.SetString(KEY_PURCHASE, AESEncryption.AES_encrypt(strPurchase2));
-		PlayerPrefs.SetString(KEY_MHP, AESEncryption.AES_encrypt(strMhp));
-		PlayerPrefs.SetString(KEY_SATK, AESEncryption.AES_encrypt(strSatk));
-		PlayerPrefs.SetString(KEY_GATK, AESEncryption.AES_encrypt(strGatk));
-		PlayerPrefs.SetString(KEY_RESTOREHP, AESEncryption.AES_encrypt(strRes));
-		PlayerPrefs.SetString(KEY_COIN, AESEncryption.AES_encrypt(strCoin));
-		PlayerPrefs.SetString(KEY_TOTALCOIN, AESEncryption.AES_encrypt(strTotalCoin));
-		PlayerPrefs.SetString(KEY_STAGENO, AESEncryption.AES_encrypt(strStageno));
+		PlayerPrefs.SetString(KEY_REVIEW, AES_Encrypt(strIsReview));
+		PlayerPrefs.SetString(KEY_PROLOGUE, AES_Encrypt(strPurchase));
+		PlayerPrefs.SetString(KEY_DIFF, AES_Encrypt(strDiff));
+		PlayerPrefs.SetString(KEY_PURCHASE, AES_Encrypt(strPurchase2));
+		PlayerPrefs.SetString(KEY_MHP, AES_Encrypt(strMhp));
+		PlayerPrefs.SetString(KEY_SATK, AES_Encrypt(strSatk));
+		PlayerPrefs.SetString(KEY_GATK, AES_Encrypt(strGatk));
+		PlayerPrefs.SetString(KEY_RESTOREHP, AES_Encrypt(strRes));
+		PlayerPrefs.SetString(KEY_COIN, AES_Encrypt(strCoin));
+		PlayerPrefs.SetString(KEY_TOTALCOIN, AES_Encrypt(strTotalCoin));
+		PlayerPrefs.SetString(KEY_STAGENO, AES_Encrypt(strStageno));
 
-		PlayerPrefs.SetString(KEY_WEAPON_BUY0, AESEncryption.AES_encrypt(strWpBuy0));
-		PlayerPrefs.SetString(KEY_WEAPON_BUY1, AESEncryption.AES_encrypt(strWpBuy1));
+		PlayerPrefs.SetString(KEY_WEAPON_BUY0, AES_Encrypt(strWpBuy0));
+		PlayerPrefs.SetString(KEY_WEAPON_BUY1, AES_Encrypt(strWpBuy1));
 
-		PlayerPrefs.SetString(KEY_SELECT_SKILL, AESEncryption.AES_encrypt(strSkills));
+		PlayerPrefs.SetString(KEY_SELECT_SKILL, AES_Encrypt(strSkills));
 
-		PlayerPrefs.SetString(KEY_SKILL_LV, AESEncryption.AES_encrypt(strAliceSkillLevel));
-		PlayerPrefs.SetString(KEY_ARMY_LV, AESEncryption.AES_encrypt(strArmySkillLevel));
-		PlayerPrefs.SetString(KEY_HOUSE_LV, AESEncryption.AES_encrypt(strHouseSkillLevel));
-		PlayerPrefs.SetString(KEY_SELECT_ARMY, AESEncryption.AES_encrypt(strSkillArmys));
+		PlayerPrefs.SetString(KEY_SKILL_LV, AES_Encrypt(strAliceSkillLevel));
+		PlayerPrefs.SetString(KEY_ARMY_LV, AES_Encrypt(strArmySkillLevel));
+		PlayerPrefs.SetString(KEY_HOUSE_LV, AES_Encrypt(strHouseSkillLevel));
+		PlayerPrefs.SetString(KEY_SELECT_ARMY, AES_Encrypt(strSkillArmys));
 
 		PlayerPrefs.Save();
 	}
@@ -578,7 +587,7 @@ public class define
 			if (PlayerPrefs.HasKey(KEY_REVIEW) == true)
 			{
 				string content = PlayerPrefs.GetString(KEY_REVIEW, string.Empty);
-				content = AESEncryption.AES_decrypt (content);
+				content = AES_Decrypt (content);
 				
 				if (content.Contains(KEY_CHAIN) == false)
 				{
@@ -590,87 +599,87 @@ public class define
 			if (PlayerPrefs.HasKey(KEY_PROLOGUE) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_PROLOGUE, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_prologue = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			
 			if (PlayerPrefs.HasKey(KEY_DIFF) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_DIFF, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_hard = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_PURCHASE) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_PURCHASE, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_ispurchase = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_MHP) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_MHP, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_mhp = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_SATK) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_SATK, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_satk = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_GATK) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_GATK, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_gatk = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_RESTOREHP) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_RESTOREHP, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_recoveryhp = float.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_COIN) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_COIN, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_coin = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_TOTALCOIN) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_TOTALCOIN, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_totalcoin = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_STAGENO) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_STAGENO, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_stageno = int.Parse(dec.Replace(KEY_CHAIN, string.Empty));
 			}
 			if (PlayerPrefs.HasKey(KEY_WEAPON_BUY0) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_WEAPON_BUY0, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				set_alice_weapon_buy(0, int.Parse(dec.Replace(KEY_CHAIN, string.Empty)));
 			}
 			if (PlayerPrefs.HasKey(KEY_WEAPON_BUY1) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_WEAPON_BUY1, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				set_alice_weapon_buy(1, int.Parse(dec.Replace(KEY_CHAIN, string.Empty)));
 			}
 			if (PlayerPrefs.HasKey(KEY_SELECT_SKILL) == true)
 			{
 				string dec = PlayerPrefs.GetString(KEY_SELECT_SKILL, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_selected_skill = ConvertStringToIntArray(',', dec.Replace(KEY_CHAIN, string.Empty));
 			}
                         
                         if (PlayerPrefs.HasKey(KEY_SKILL_LV) == true)
             {
                 string dec = PlayerPrefs.GetString(KEY_SKILL_LV, string.Empty);
-                dec = AESEncryption.AES_decrypt(dec);
+                dec = AES_Decrypt(dec);
                 int[] results = ConvertStringToIntArray(',', dec.Replace(KEY_CHAIN, string.Empty));
                 for(int i = 0;i < results.Length;i++)
                     set_alice_skillLv(i, results[i]);
@@ -678,7 +687,7 @@ public class define
             if (PlayerPrefs.HasKey(KEY_ARMY_LV) == true)
             {
                 string dec = PlayerPrefs.GetString(KEY_ARMY_LV, string.Empty);
-                dec = AESEncryption.AES_decrypt(dec);
+                dec = AES_Decrypt(dec);
                 int[] results = ConvertStringToIntArray(',', dec.Replace(KEY_CHAIN, string.Empty));
                 for(int i = 0;i < results.Length;i++)
                     set_armyLv(i, results[i]);
@@ -686,7 +695,7 @@ public class define
             if (PlayerPrefs.HasKey(KEY_HOUSE_LV) == true)
             {
                 string dec = PlayerPrefs.GetString(KEY_HOUSE_LV, string.Empty);
-                dec = AESEncryption.AES_decrypt(dec);
+                dec = AES_Decrypt(dec);
                 int[] results = ConvertStringToIntArray(',', dec.Replace(KEY_CHAIN, string.Empty));
                 for(int i = 0;i < results.Length;i++)
                     set_headLv(i, results[i]);
@@ -694,7 +703,7 @@ public class define
             if (PlayerPrefs.HasKey(KEY_SELECT_ARMY) == true)
             {
 				string dec = PlayerPrefs.GetString(KEY_SELECT_ARMY, string.Empty);
-				dec = AESEncryption.AES_decrypt(dec);
+				dec = AES_Decrypt(dec);
 				_selected_army = ConvertStringToIntArray(',', dec.Replace(KEY_CHAIN, string.Empty));
             }
         }
