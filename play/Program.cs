@@ -32,6 +32,7 @@ namespace Play
 				before = after;
 			}
 			if (Engine.QuitRequested) Console.WriteLine("application quit");
+			PlayerPrefs.Save();
 			return 0;
 		}
 

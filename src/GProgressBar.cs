@@ -7,12 +7,12 @@ public class GProgressBar : MonoBehaviour {
 	{
 		set
 		{
-			// The value is inverted: Progress 1 plays "empty", Progress 0 plays "full", and 0.25
-			// sets the frame at 0.75.
+			// The value is inverted for the frame: Progress 1 plays "full", Progress 0 plays "empty",
+			// and 0.25 sets the frame at 0.75.
 			value = 1.0f - Mathf.Clamp01(value);
 			
-			if (value == 0f) progressBarAnimation.Play("empty");
-			else if (value == 1f) progressBarAnimation.Play("full");
+			if (value == 0f) progressBarAnimation.Play("full");
+			else if (value == 1f) progressBarAnimation.Play("empty");
 			else
 			{
 				if (!progressBarAnimation.IsPlaying("progress"))

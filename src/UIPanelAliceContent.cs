@@ -244,7 +244,7 @@ public class UIPanelAliceContent : MonoBehaviour
 		return portrait;
 	}
 	
-	private int GetMaxLv()
+	public int GetMaxLv()
 	{
 		int maxLv = 1;
 		

@@ -167,6 +167,9 @@ public class UIPanelMain : UIPanelBasic
 	}
 
 	void onClickCheat(GameObject go) {
+		playSound(0);
+		UIPanelCheat panel = GameRoom.GetRoom().GetPanel<UIPanelCheat>("PanelCheat");
+		panel.Show();
 	}
 
 	void onClickOption(GameObject go) {

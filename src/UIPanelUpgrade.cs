@@ -196,7 +196,7 @@ public class UIPanelUpgrade : UIPanelBasic
 		int nLv = db.GetLv+1;
 		// Level n's value sits at Point[n-1]: sLv 3 shows Point[2] now and Point[3] next. The
 		// default is the single-stat view below MaxLv, otherwise type 4.
-		int type = ((sLv > 0 && sLv < StaticData.AliceData.Instance.catt.MaxLv) ? 1 : 4);
+		int type = ((sLv > 0 && sLv < db.GetMaxLv()) ? 1 : 4);
 
 		int satk = 0;
 		int natk = 0;

@@ -1047,7 +1047,7 @@ public class define
         if (imageURL == null || imageURL.Length < 4)
             return;
         string fileName = System.IO.Path.GetFileName(imageURL);
-        string path = dataPath; //android
+        string path = dataPath + "/"; //android
         path += fileName;
 
         byte[] imageData = tex.EncodeToPNG();
@@ -1062,7 +1062,7 @@ public class define
             if (imageURL.Contains("http://") || imageURL.Contains("https://"))
             {
                 string fileName = System.IO.Path.GetFileName(imageURL);
-                string path = dataPath + fileName;
+                string path = dataPath + "/" + fileName;
 
                 if (System.IO.File.Exists(path))
                 {

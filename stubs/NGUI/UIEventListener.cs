@@ -11,6 +11,8 @@ public class UIEventListener : MonoBehaviour
 	const float ClickGap = 1f / 40f;
 	static float s_lastClick = -1f;
 
+	static UIEventListener() { Engine.ResetHooks += () => { _OnClickEnabledTime = 0f; s_lastClick = -1f; }; }
+
 	public static UIEventListener Get(GameObject go)
 	{
 		UIEventListener l = go.GetComponent<UIEventListener>();

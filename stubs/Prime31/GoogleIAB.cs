@@ -29,6 +29,8 @@ namespace Prime31
 				billingSupportedEvent = null;
 				queryInventorySucceededEvent = null;
 				purchaseFailedEvent = null;
+				purchaseSucceededEvent = null;
+				purchaseCompleteAwaitingVerificationEvent = null;
 				consumePurchaseSucceededEvent = null;
 				consumePurchaseFailedEvent = null;
 			};
