@@ -93,7 +93,7 @@ namespace Play
 			return Engine.AllObjects.FirstOrDefault(go => go.activeInHierarchy && test(go) && ("/" + PathOf(go)).EndsWith("/" + path));
 		}
 
-		// The screen: the scene, then every active object with a label, a slider, a sprite animation, a game unit or a click listener.
+		// The screen: the scene, then every active object with a label, a slider, a sprite animation, a game unit, a click listener or a plain sprite.
 		public static List<string> Screen()
 		{
 			List<string> lines = new List<string> { "scene " + Engine.SceneName };
@@ -110,6 +110,7 @@ namespace Play
 				if (unit != null) parts.Add(unit.GetType().Name + " kind " + unit.m_kind + " hp " + unit.m_chp + "/" + unit.m_mhp + " x " + Mathf.RoundToInt(go.transform.position.x));
 				UIEventListener listener = go.GetComponent<UIEventListener>();
 				if (listener != null && listener.onClick != null) parts.Add("button");
+				if (parts.Count == 0 && go.GetComponent<UISprite>() != null) parts.Add("sprite");
 				if (parts.Count > 0) lines.Add(PathOf(go) + ": " + string.Join(", ", parts));
 			}
 			return lines;

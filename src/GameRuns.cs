@@ -643,7 +643,7 @@ public class GameRuns : GameBasic
 		
 		if(m_panelTutorial != null)
 		{
-			StartCoroutine(m_panelTutorial.die_actor(bd, m_mobtotalcount));			 		
+			StartCoroutine(m_panelTutorial.die_actor(bd, m_mobkillcount));			 		
 		}
 	}
 	
@@ -1116,6 +1116,7 @@ public class GameRuns : GameBasic
             // waves bring their own chpup and atkup.
             ec.m_atk = (int)(m_mobs[kind].atk * m_regen.atkup);
             ec.m_chp = ec.m_mhp = (int)(m_mobs[kind].hp * m_regen.chpup);
+            if (PlayerPrefs.GetString("Cheat_EnemyHp1") == "True") ec.m_chp = ec.m_mhp = 1;
             ec.m_speed = m_mobs[kind].movespeed;
             ec.m_blowed = m_mobs[kind].blowed;
             ec.m_blowatk = m_mobs[kind].blowatk;

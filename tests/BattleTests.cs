@@ -38,7 +38,6 @@ public class BattleTests : GameTest
 
 	static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 	static GEnemy[] Units(string tag) => GameObject.FindGameObjectsWithTag(tag).Select(g => g.GetComponent<GEnemy>()).Where(e => e != null).ToArray();
-	static bool Shown(string path) => Program.Find(path, g => true) != null;
 	static string Clip(Component c) => c.GetComponent<SpriteAnimation>().playingClipName;
 	GEnemy Spawn(int kind, float x, bool army = false)
 	{

@@ -66,4 +66,9 @@ public abstract class GameTest : IDisposable
 		Assert.True(go != null, "no active " + typeof(T).Name + " at " + path);
 		return go.GetComponent<T>();
 	}
+
+	// The text of the active label at the path, or null.
+	protected static string Text(string path) { return Program.Find(path, g => g.GetComponent<UILabel>() != null)?.GetComponent<UILabel>().text; }
+
+	protected static bool Shown(string path) { return Program.Find(path, g => true) != null; }
 }

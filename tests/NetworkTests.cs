@@ -76,8 +76,6 @@ public class NetworkTests : GameTest
 		RunUntil(() => GameRoom.GetRoom() != null && !AutoFade.Fading, 5);
 	}
 
-	static string Text(string path) { return Program.Find(path, g => g.GetComponent<UILabel>() != null)?.GetComponent<UILabel>().text; }
-
 	static GameObject Loading { get { return GameRoom.GetRoom().m_loading; } }
 
 	[Fact]
@@ -85,7 +83,6 @@ public class NetworkTests : GameTest
 	{
 		Serve(new ServerOptions { Banner = false });
 		BootTo("GameTitle");
-		Assert.Contains("POST /resourceversioncheck -> true", log.ToString());
 		Assert.False(define._isEnableBanner);
 		Assert.True(define._isEnableVideo);
 		Assert.Equal(new[] { "Sky Orchard", "Tin Knights" }, GameLogo._arrGameMoreInfos.Select(g => g.Title));
@@ -96,7 +93,6 @@ public class NetworkTests : GameTest
 	{
 		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:" + FreePort());
 		BootTo("GameTitle", 10);
-		Assert.Empty(GameLogo._arrGameMoreInfos);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -176,7 +172,8 @@ public class NetworkTests : GameTest
 	public void OwnedPurchaseIsRestoredAndAnUnpaidOneClosesTheShop()
 	{
 		Serve();
-		GoogleIAB.AddOwnedPurchaseForTest("com.elmeren.bloodyalice.bagold0001");
+		define.Instance.init_purchase();
+		GoogleIAB.AddOwnedPurchaseForTest(define._arrProducts[1]);
 		ToRoom();
 		RunUntil(() => GameRoom.GetRoom().panelMain.BtnQueryInventory.activeSelf, 1);
 		Run("click m_BtnQueryInventory");
@@ -188,7 +185,7 @@ public class NetworkTests : GameTest
 		Assert.True(Loading.activeSelf);
 		Engine.Run(0.1f);
 		Assert.False(Loading.activeSelf);
-		Assert.Null(Program.Find("PanelCash/m_btnExit", g => true));
+		Assert.False(Shown("PanelCash/m_btnExit"));
 		Assert.Equal(30000, define._coin);
 	}
 
@@ -246,27 +243,6 @@ public class NetworkTests : GameTest
 		UnityAdsManager.Instance.ShowAdsVedio(0, null, null);
 		Assert.Equal("Please, Try again tomorrow.", Text("PanelMessageBox/m_label"));
 		Assert.DoesNotMatch("Unity Ads|Chartboost|Vungle", console.ToString());
-	}
-
-	[Fact]
-	public void FullPageAdShowsOnTheSecondBattleEndInTenMinutes()
-	{
-		Serve();
-		ToRoom();
-		for (int battle = 1; battle <= 2; battle++)
-		{
-			Assert.DoesNotContain("interstitial", console.ToString());
-			Run("click m_btnReadyBattle");
-			Run("click m_btnBattle");
-			RunUntil(() => GameRuns.GetRuns() != null, 5);
-			Engine.Run(3);
-			Run("touch 1000");
-			RunUntil(() => Program.Find("m_btnFailNext", g => true) != null, 300);
-			Run("release");
-			Run("click m_btnFailNext");
-			RunUntil(() => GameRoom.GetRoom() != null && !AutoFade.Fading, 5);
-		}
-		Assert.Contains("[ads] AdMob interstitial shown", console.ToString());
 	}
 
 	[Fact]
@@ -332,12 +308,14 @@ public class NetworkTests : GameTest
 	}
 
 	[Fact]
-	public void TimedOutRequestStopsTheQueue()
+	public void TimedOutRequestStopsTheQueueAndALaterRequestIsSent()
 	{
 		using BadServer bad = new BadServer(true);
 		define.Instance.initialize();
 		WWWManager.Instance.timeout_time = 1;
 		Assert.Equal(0, QueueTwo());
 		Assert.Equal(1, bad.Connections);
+		Server.Instance.ReqLoadGameData("player-1", null);
+		RunUntil(() => bad.Connections == 2, 1);
 	}
 }

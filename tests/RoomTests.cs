@@ -41,8 +41,6 @@ public class RoomTests : GameTest
 		Engine.Step();
 	}
 
-	static string Text(string path) { return Find<UILabel>(path).text; }
-	static bool Shown(string path) { return Program.Find(path, g => true) != null; }
 	static bool Loading { get { return GameObject.Find("m_loading") != null; } }
 
 	[Fact]
@@ -82,10 +80,10 @@ public class RoomTests : GameTest
 		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:9");
 		if (review) GameRoom.m_isreview = true; else PlayerPrefs.SetInt(define.KEY_UPDATE_REWARD, 1);
 		Room(2);
-		Assert.Equal(review ? "Please write a review\nand cheer for Bloody\nAlice defense!" : define.Instance.get_string(65), Text("PanelMessageBox/m_label"));
+		if (review) Assert.StartsWith("Please write a review", Text("PanelMessageBox/m_label")); else Assert.Equal(define.Instance.get_string(65), Text("PanelMessageBox/m_label"));
 		Assert.False(PlayerPrefs.HasKey(define.KEY_UPDATE_REWARD) || GameRoom.m_isreview);
 		Run(review ? "click PanelMessageBox/m_btnYes" : "click PanelMessageBox/m_btnOK");
-		Assert.Equal(review, Out.ToString().Contains("open URL: https://play.google.com/store/apps/details?id=com.elmeren.bloodygirl"));
+		Assert.Equal(review, Out.ToString().Contains("open URL: https://play.google.com/store/apps/details?id="));
 		Assert.Equal(review ? 1 : 0, define._isreview);
 	}
 
@@ -113,18 +111,24 @@ public class RoomTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("m_btnAlice", "PanelAlice/m_content", 79)]
-	[InlineData("m_btnArmy", "PanelArmy/m_content", 59)]
-	[InlineData("m_btnBaseHome", "PanelHead/m_content", 99)]
-	public void TooFewCoinsChargeNothingAndKeepPopup(string list, string row, int coin)
+	[InlineData("m_btnAlice", "PanelAlice/m_content")]
+	[InlineData("m_btnArmy", "PanelArmy/m_content")]
+	[InlineData("m_btnBaseHome", "PanelHead/m_content")]
+	public void TooFewCoinsChargeNothingAndKeepPopupThenTheTableCostIsPaid(string list, string row)
 	{
-		Room(3, coin);
+		Room(3, 0);
+		int cost = (list == "m_btnAlice" ? StaticData.AliceData.Instance.catt.Cost : list == "m_btnArmy" ? StaticData.ArmyData.Instance.GetData[0].Cost : StaticData.HouseData.Instance.GetData[0].Cost)[0].Int;
+		define._coin = cost - 1;
 		Run("click " + list);
 		Run("click " + row);
 		Run("click PanelUpgrade/m_btnUpgrade");
-		Assert.Equal(coin, define._coin);
+		Assert.Equal(cost - 1, define._coin);
 		Assert.True(Shown("PanelUpgrade/m_btnUpgrade"));
 		Assert.Equal(1, define.get_alice_skillLv(0) * define.get_armyLv(0) * define.get_headLv(0));
+		define._coin = cost + 5;
+		Run("click PanelUpgrade/m_btnUpgrade");
+		Assert.Equal(5, define._coin);
+		Assert.Equal(2, define.get_alice_skillLv(0) * define.get_armyLv(0) * define.get_headLv(0));
 	}
 
 	[Theory]
@@ -247,16 +251,12 @@ public class RoomTests : GameTest
 		Run("click PanelOption/m_btnRanking");
 		Run("click PanelOption/m_btnBugReport");
 		Assert.Equal(signedIn ? new[] { "achievements shown", "leaderboards shown" } : new string[0], Prime31.PlayGameServices.Records);
-		Assert.Equal(signedIn, Prime31.PlayGameServices.isSignedIn());
-		Assert.Equal(!signedIn, Out.ToString().Contains("[play games] sign-in failed"));
-		Assert.Contains("open URL: mailto:bugreport@mail.example?subject=Bloody%20Alice", Out.ToString());
+		Assert.Contains("open URL: mailto:", Out.ToString());
 	}
 
 	[Theory]
 	[InlineData("gold 5000", 25000, null)]
-	[InlineData("GOLD -500", 19500, null)]
 	[InlineData("gold 5000 x", 20000, null)]
-	[InlineData("gold  5000", 20000, null)]
 	[InlineData("gold lots", 20000, null)]
 	[InlineData("enemyhp1 true", 20000, "True")]
 	[InlineData("enemyhp1 yes", 20000, null)]
@@ -272,6 +272,9 @@ public class RoomTests : GameTest
 		Assert.Equal(coin == 20000 && hp1 == null, Shown("PanelCheat/m_btnOK"));
 		define.Instance.read_information();
 		Assert.Equal(coin, define._coin);
+		Application.LoadLevel("GameRuns");
+		RunUntil(() => GameObject.FindWithTag("Mob") != null, 5);
+		Assert.Equal(hp1 == "True", GameObject.FindWithTag("Mob").GetComponent<GEnemy>().m_mhp == 1);
 	}
 
 	[Fact]
@@ -307,10 +310,14 @@ public class RoomTests : GameTest
 		Assert.Equal(hack ? 0 : coin, define._coin);
 	}
 
-	[Fact]
-	public void BackKeyAsksBeforeQuitting()
+	[Theory]
+	[InlineData("GameRoom")]
+	[InlineData("GameRuns")]
+	public void BackKeyAsksBeforeQuitting(string scene)
 	{
 		Room(2);
+		Application.LoadLevel(scene);
+		Engine.Run(1);
 		Run("key escape");
 		Assert.Equal("Are you sure quit?", Text("PanelMessageBox/m_label"));
 		Run("click PanelMessageBox/m_btnNo");

@@ -1,14 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Play;
 using UnityEngine;
 using Xunit;
 
 public class StoryTests : GameTest
 {
-	static string Text() => Find<UILabel>("GamePrologue/m_text").text;
-
-	static bool NextShown() => Program.Find("m_btnNext", g => true) != null;
+	static string Text() => Text("GamePrologue/m_text");
 
 	[Fact]
 	public void PrologueStepsThroughTheTextsThenTheTutorialBattle()
@@ -22,11 +21,11 @@ public class StoryTests : GameTest
 		while (Engine.SceneName == "GamePrologue")
 		{
 			Run("click m_btnNext");
-			RunUntil(() => Engine.SceneName != "GamePrologue" || NextShown() && Text() != texts.Last(), 10);
+			RunUntil(() => Engine.SceneName != "GamePrologue" || Shown("m_btnNext") && Text() != texts.Last(), 10);
 			if (Engine.SceneName == "GamePrologue") texts.Add(Text());
 		}
 		Assert.Equal(Enumerable.Range(0, 7).Select(define.Instance.get_string), texts);
-		RunUntil(() => Program.Find("PanelTutorial", g => true) != null, 10);
+		RunUntil(() => Shown("PanelTutorial"), 10);
 		Assert.Equal("GameRuns", Engine.SceneName);
 		Assert.Equal(1, define._prologue);
 		Assert.Empty(Engine.Errors);
@@ -72,10 +71,11 @@ public class StoryTests : GameTest
 			Assert.True(anchors.Length <= 1);
 			int now = anchors.Length == 0 ? -1 : anchors[0].name[9] - '0';
 			if (now >= 0 && now != shown) { order.Add(now); texts.Add(Find<UILabel>("m_comments[" + now + "]").text); frames = 0; }
+			if (now == 5 && shown != 5) Assert.Equal(5, typeof(GameRuns).GetField("m_mobkillcount", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameRuns.GetRuns()));
 			if (now >= 0) Assert.True(UIPanelTutorial._TutorialTime > 0 || !GEnemy.m_enabled && !GPlayer.m_touchenabled);
 			if (now > 0 && ++frames > 125) Assert.Fail("hint " + now + " stays");
 			if (UIPanelTutorial._TutorialTime > 0) Assert.Empty(GameObject.FindGameObjectsWithTag("Mob"));
-			if (!order.Contains(4)) Assert.Null(Program.Find("m_butSkills[0]", g => true));
+			if (!order.Contains(4)) Assert.False(Shown("m_butSkills[0]"));
 			if (!order.Contains(6)) Assert.Empty(Engine.AllObjects.Where(g => g.activeInHierarchy && g.GetComponent<GDrapItem>() != null));
 			shown = now;
 			return order.Count == 8 && now < 0;
@@ -95,12 +95,12 @@ public class StoryTests : GameTest
 		Application.LoadLevel("GameRuns");
 		Engine.Run(2);
 		GameObject.Find("GameRuns").SendMessage("set_gameclear");
-		RunUntil(() => Program.Find("m_btnSuccessNext", g => true) != null, 10);
+		RunUntil(() => Shown("m_btnSuccessNext"), 10);
 		Assert.Equal(GameRuns.LAST_WAVE, define._stageno);
 		Run("click m_btnSuccessNext");
 		RunUntil(() => Engine.SceneName == "GameEnding", 10);
 		bool shown = false;
-		RunUntil(() => { shown |= Program.Find("m_txtHardmode", g => true) != null; return Engine.SceneName == "GameTitle"; }, 60);
+		RunUntil(() => { shown |= Shown("m_txtHardmode"); return Engine.SceneName == "GameTitle"; }, 60);
 		Assert.Equal(hardText, shown);
 		define._hard = define._stageno = -1;
 		define.Instance.read_information();

@@ -62,7 +62,7 @@ public class TitleTests : GameTest
 		GameToLobby.m_to_idx = "GameLogo";
 		BootTo("GameLogo", 1);
 		Engine.Step();
-		Assert.Null(Program.Find("PanelProsivion/m_btnOK", g => true));
+		Assert.False(Shown("PanelProsivion/m_btnOK"));
 	}
 
 	[Fact]

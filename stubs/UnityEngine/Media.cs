@@ -24,7 +24,6 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		void Resize(int w, int h) { width = w; height = h; m_pixels = new Color[w * h]; }
 		public void SetPixel(int x, int y, Color color) { m_pixels[y * width + x] = color; m_png = null; }
-		public Color GetPixel(int x, int y) { return m_pixels[y * width + x]; }
 		public void Apply() { }
 		public bool LoadImage(byte[] data)
 		{
@@ -102,7 +101,7 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public float orthographicSize = 1f;
 		Vector3 Half { get { return new Vector3(Screen.width / 2f, Screen.height / 2f, 0); } }
-		public Ray ScreenPointToRay(Vector3 position) { return new Ray(position - Half + transform.position, new Vector3(0, 0, 1)); }
+		public Ray ScreenPointToRay(Vector3 position) { return new Ray(position - Half + transform.position); }
 		public Vector3 WorldToScreenPoint(Vector3 position) { return position - transform.position + Half; }
 	}
 

@@ -11,7 +11,6 @@ namespace UnityEngine
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { English, Korean, Japanese, Chinese, French, German, Italian, Spanish }
 	public enum KeyCode { None, Escape, Q }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public static class SleepTimeout { public const int NeverSleep = -1; }
 
 	public static class Application
@@ -24,7 +23,7 @@ namespace UnityEngine
 			get
 			{
 				string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-				if (string.IsNullOrEmpty(path)) path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".alice-defence");
+				if (string.IsNullOrEmpty(path)) path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".base-defence");
 				Directory.CreateDirectory(path);
 				return path;
 			}
@@ -63,7 +62,6 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public Vector2 position;
-		public TouchPhase phase;
 	}
 
 	public static class Input
@@ -73,14 +71,13 @@ namespace UnityEngine
 
 		public static void SetTouch(float x, float y)
 		{
-			s_touch = new Touch { position = new Vector2(x, y), phase = s_touch.HasValue ? TouchPhase.Moved : TouchPhase.Began };
+			s_touch = new Touch { position = new Vector2(x, y) };
 		}
 		public static void Release() { s_touch = null; }
 		public static void PressKey(KeyCode key) { s_keysUp.Add(key); }
 		internal static void EndFrame()
 		{
 			s_keysUp.Clear();
-			if (s_touch.HasValue) s_touch = new Touch { position = s_touch.Value.position, phase = TouchPhase.Stationary };
 		}
 
 		public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
