@@ -36,7 +36,6 @@ public class BattleTests : GameTest
 		runs = GameRuns.GetRuns();
 	}
 
-	static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 	static GEnemy[] Units(string tag) => GameObject.FindGameObjectsWithTag(tag).Select(g => g.GetComponent<GEnemy>()).Where(e => e != null).ToArray();
 	static string Clip(Component c) => c.GetComponent<SpriteAnimation>().playingClipName;
 	GEnemy Spawn(int kind, float x, bool army = false)

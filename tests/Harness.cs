@@ -71,4 +71,7 @@ public abstract class GameTest : IDisposable
 	protected static string Text(string path) { return Program.Find(path, g => g.GetComponent<UILabel>() != null)?.GetComponent<UILabel>().text; }
 
 	protected static bool Shown(string path) { return Program.Find(path, g => true) != null; }
+
+	// A field of a game object, public or not.
+	protected static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
 }

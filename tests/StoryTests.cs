@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Play;
 using UnityEngine;
 using Xunit;
@@ -71,7 +70,7 @@ public class StoryTests : GameTest
 			Assert.True(anchors.Length <= 1);
 			int now = anchors.Length == 0 ? -1 : anchors[0].name[9] - '0';
 			if (now >= 0 && now != shown) { order.Add(now); texts.Add(Find<UILabel>("m_comments[" + now + "]").text); frames = 0; }
-			if (now == 5 && shown != 5) Assert.Equal(5, typeof(GameRuns).GetField("m_mobkillcount", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameRuns.GetRuns()));
+			if (now == 5 && shown != 5) Assert.Equal(5, Get<int>(GameRuns.GetRuns(), "m_mobkillcount"));
 			if (now >= 0) Assert.True(UIPanelTutorial._TutorialTime > 0 || !GEnemy.m_enabled && !GPlayer.m_touchenabled);
 			if (now > 0 && ++frames > 125) Assert.Fail("hint " + now + " stays");
 			if (UIPanelTutorial._TutorialTime > 0) Assert.Empty(GameObject.FindGameObjectsWithTag("Mob"));
