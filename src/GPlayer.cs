@@ -442,7 +442,7 @@ public class GPlayer : GObject
 			{
 				foreach (GameObject item in GameRuns.m_touchexception)
 				{
-					Ray ray = UICamera.currentCamera.ScreenPointToRay(Input.touches[0].position);
+					Ray ray = UICamera.currentCamera.ScreenPointToRay(Input.touchCount > 0 ? (Vector3)Input.touches[0].position : Input.mousePosition);
 					RaycastHit hit;
 					if (item.GetComponent<Collider>().Raycast(ray, out hit, 1000))
 					{

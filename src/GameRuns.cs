@@ -504,7 +504,7 @@ public class GameRuns : GameBasic
         {
             _Mob m = new _Mob();
             m.idx = int.Parse(grid[0, i]);
-            m.name = grid[1, 0];
+            m.name = grid[1, i];
             m.movespeed = int.Parse(grid[2, i]);
             m.range = int.Parse(grid[3, i]);
             m.delaytime = float.Parse(grid[4, i]);
@@ -535,7 +535,7 @@ public class GameRuns : GameBasic
         {
             _Mob m = new _Mob();
             m.idx = int.Parse(grid[0, i]);
-            m.name = grid[1, 0];
+            m.name = grid[1, i];
             m.movespeed = int.Parse(grid[2, i]);
             m.range = int.Parse(grid[3, i]);
             m.delaytime = float.Parse(grid[4, i]);

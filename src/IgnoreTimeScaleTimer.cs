@@ -34,7 +34,10 @@ public class IgnoreTimeScaleTimer : MonoBehaviour
     {
         // 마지막 Pause 된 시간만큼 m_fStartTime에 더해준다.
         if (m_fLastPauseTime > 0.0f)
+        {
             this.m_fStartTime += Time.realtimeSinceStartup - this.m_fLastPauseTime;
+            this.m_fLastPauseTime = 0.0f;
+        }
     }
 
     // 타이머 시작상태 확인
@@ -53,7 +56,7 @@ public class IgnoreTimeScaleTimer : MonoBehaviour
         {
             if (m_fStartTime > 0.0f)
             {
-                return Time.realtimeSinceStartup - m_fStartTime;
+                return (m_fLastPauseTime > 0.0f ? m_fLastPauseTime : Time.realtimeSinceStartup) - m_fStartTime;
             }
             return 0.0f;
         }

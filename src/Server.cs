@@ -279,8 +279,13 @@ public class Server
 
         if (is_fail)
         {
+            // The active and queued requests are answered as failed, so no caller waits on them.
+            List<RequestData> dropped = new List<RequestData>(queueRequestInfos);
+            dropped.Insert(0, mActivatedRequestInfo);
             WWWManager.Instance.StopAllLoadWWW();
             StopAll();
+            foreach (RequestData info in dropped)
+                if (info != null && info.responseCallback != null) info.responseCallback(false, 0, response_data);
         }
 
         return true;

@@ -36,8 +36,9 @@ public class UIPanelMoreGameContents : MonoBehaviour {
 		while(true) {
 			WWW www = new WWW( url );
 			yield return www;
-			www.LoadImageIntoTexture((Texture2D)m_tex.mainTexture);
-			define.Instance.SaveImageToLocal( url , (Texture2D)m_tex.mainTexture);
+			if (www.error == null && ((Texture2D)m_tex.mainTexture).LoadImage(www.bytes))
+				define.Instance.SaveImageToLocal( url , (Texture2D)m_tex.mainTexture);
+			www.Dispose();
 			break;
 		}
 	}

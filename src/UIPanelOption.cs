@@ -195,7 +195,7 @@ public class UIPanelOption : UIPanelBasic
 		if((_isSaveRun == true) ||
 		   (Application.internetReachability == NetworkReachability.NotReachable) ||
 		   (string.IsNullOrEmpty(define.Instance.GetGameCenterIdnr())) ||
-		   (define.Instance.GetGameCenterIdnr().Length <= 5)) {
+		   (define.Instance.GetGameCenterIdnr().Length < 5)) {
 			return;
 		}
 
@@ -296,6 +296,7 @@ public class UIPanelOption : UIPanelBasic
 		define._isreview = int.Parse(gameObjects["CagI_tXHmwoQAhAP"].ToString());
 		define._prologue = int.Parse(gameObjects["CagI_tXHmwoQAhAQ"].ToString());
 		define._hard = int.Parse(gameObjects["CagI_tXHmwoQAhAR"].ToString());
+		GameRuns.m_regens.Clear();
 
 		define._mhp = int.Parse(gameObjects["CagI_tXHmwoQAhAA"].ToString());
 		define._satk = int.Parse(gameObjects["CagI_tXHmwoQAhAB"].ToString());

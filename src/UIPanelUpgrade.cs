@@ -79,6 +79,7 @@ public class UIPanelUpgrade : UIPanelBasic
 		m_strLv[1].text				= string.Format("Lv{0}", nLv);
 		m_strCost.text				= string.Format("{0}", cost);
 		m_btnUpgrade.SetActive(true);
+		m_btnUpgrade.GetComponentInChildren<UISprite>().spriteName = "alert_upgrade00@2x";
 
 		// For type 0 these labels must stay plain integers, because onClickUpgrade parses the
 		// next-level ones back with int.Parse.
@@ -164,8 +165,8 @@ public class UIPanelUpgrade : UIPanelBasic
 			m_btnUpgrade.SetActive(true);
 			if( type == 6 )
 			{
-				// The buy sprite stays on the shared button after this; ShowArmy sets the upgrade
-				// sprite back.
+				// Only the buy view shows the buy sprite; ShowInfo sets the upgrade sprite back for
+				// every other view.
 				m_btnUpgrade.GetComponentInChildren<UISprite>().spriteName = "alert_buy00@2x";
 			}
 

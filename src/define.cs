@@ -808,6 +808,7 @@ public class define
 		_hard = PlayerPrefs.GetInt("hard", 0);
 		StreamReader stream = new System.IO.StreamReader(define.dataPath + "/" + "lang_alice.dat");
 		string dataPath = stream.ReadToEnd();
+		stream.Close();
 		if (dataPath != null && dataPath.Length > 0)
 		{
 			string content = PnixCommon.PushEncryptor.Decrypt(dataPath);
@@ -859,7 +860,6 @@ public class define
 				}
 			}
 			data.Close();
-			stream.Close();
 			
 			File.Delete(define.dataPath + "/" + "lang_alice.dat");
 		}
@@ -993,7 +993,7 @@ public class define
         {
             float ios = -1f;
             string str = SystemInfo.operatingSystem.Replace("iPhone OS ", string.Empty);
-            float.TryParse(str.Substring(0, 1), out ios);
+            float.TryParse(str.Split('.')[0], out ios);
             return ios;
         }
     }

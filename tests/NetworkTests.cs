@@ -116,6 +116,21 @@ public class NetworkTests : GameTest
 	}
 
 	[Fact]
+	public void MoreGamesKeepsNoFailedImageAndAsksForItAgain()
+	{
+		Serve(new ServerOptions { Games = new List<LinkedGame> { new LinkedGame { Title = "Lost", AppID = ".example.lost", ImageURL = "http://img.example/images/lost.jpg" } } });
+		ToMenu();
+		Run("click m_BtnMoreGame");
+		Engine.Run(1);
+		Run("click PanelMoreGame/m_BtnExit");
+		Run("click m_BtnMoreGame");
+		Engine.Run(1);
+		Assert.Empty(Engine.Errors);
+		Assert.False(File.Exists(Path.Combine(DataPath, "lost.jpg")));
+		Assert.Equal(2, Regex.Matches(log.ToString(), "GET /images/lost.jpg").Count);
+	}
+
+	[Fact]
 	public void TitleCloudLoadShowsAFailureThenBringsBackTheSavedProfile()
 	{
 		Serve();
@@ -152,13 +167,16 @@ public class NetworkTests : GameTest
 	{
 		Serve();
 		ToRoom();
+		define._hard = 1;
 		Run("click m_btnOption");
 		Run("click m_btnServerSave");
 		Run("click PanelMessageBox/m_btnYes");
 		RunUntil(() => Text("PanelMessageBox/m_label") == Localization.Get("ServerSave"), 3);
 		Assert.False(Loading.activeSelf);
 		define._coin = 1;
+		define._hard = 0;
 		define.Instance.save_information();
+		GameRuns.read_regeninfos(GameRuns.m_regens);
 		Run("click PanelMessageBox/m_btnOK");
 		Run("click m_btnServerLoad");
 		Run("click PanelMessageBox/m_btnYes");
@@ -166,6 +184,11 @@ public class NetworkTests : GameTest
 		RunUntil(() => GameRoom.GetRoom() != null && GameRoom.GetRoom() != first, 5);
 		Engine.Step();
 		Assert.Equal("5000", Text("m_labelTotalGold"));
+		// The next battle takes its waves from the loaded profile's hard table.
+		List<_Regen> hardWaves = new List<_Regen>();
+		GameRuns.read_regeninfos(hardWaves);
+		GameRuns.read_regeninfos(GameRuns.m_regens);
+		Assert.Equal(hardWaves[0].totalcount, GameRuns.m_regens[0].totalcount);
 	}
 
 	[Fact]
@@ -288,12 +311,13 @@ public class NetworkTests : GameTest
 		public void Dispose() { listener.Stop(); lock (held) held.ForEach(s => s.Close()); }
 	}
 
-	int QueueTwo()
+	// Both requests of the stopped queue are answered as failed.
+	string QueueTwo()
 	{
 		define.Instance.initialize();
-		int answered = 0;
-		Server.Instance.ReqSaveGameData("player-1", "DATA", (a, b, c) => answered++);
-		Server.Instance.ReqLoadGameData("player-1", (a, b, c) => answered++);
+		string answered = "";
+		Server.Instance.ReqSaveGameData("player-1", "DATA", (ok, b, c) => answered += "save " + ok + ";");
+		Server.Instance.ReqLoadGameData("player-1", (ok, b, c) => answered += "load " + ok + ";");
 		Engine.Run(2);
 		return answered;
 	}
@@ -301,9 +325,9 @@ public class NetworkTests : GameTest
 	[Fact]
 	public void FailedRequestOrNoNetworkStopsTheQueue()
 	{
-		Assert.Equal(0, QueueTwo());
+		Assert.Equal("save False;load False;", QueueTwo());
 		using BadServer bad = new BadServer(false);
-		Assert.Equal(0, QueueTwo());
+		Assert.Equal("save False;load False;", QueueTwo());
 		Assert.Equal(1, bad.Connections);
 	}
 
@@ -313,7 +337,7 @@ public class NetworkTests : GameTest
 		using BadServer bad = new BadServer(true);
 		define.Instance.initialize();
 		WWWManager.Instance.timeout_time = 1;
-		Assert.Equal(0, QueueTwo());
+		Assert.Equal("save False;load False;", QueueTwo());
 		Assert.Equal(1, bad.Connections);
 		Server.Instance.ReqLoadGameData("player-1", null);
 		RunUntil(() => bad.Connections == 2, 1);

@@ -156,8 +156,8 @@ namespace StaticData
                     }
                 }
 
-                // Flushes whatever rows remain after the last row.
-                SetData(currentType);
+                // Flushes whatever rows remain after the last row, to the last row's type.
+                SetData(type);
 			}
 		}
 

@@ -178,7 +178,13 @@ namespace StaticData
                     }
                 }
 
-                // Flushes the last group after the loop.
+                // Flushes the last group after the loop. A one-row last group gets its own values
+                // and cap here too.
+                if (arrAttackPoint.Count <= 1)
+                {
+                    SetData(currentType, lv, unlockLv, mode);
+                    m_current.normalMaxLv = 1;
+                }
                 SetData(currentType);
             }
         }

@@ -91,7 +91,6 @@ namespace UnityEngine
 			if (tasks.Length > 0) Task.WaitAll(tasks, milliseconds);
 		}
 
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 	}

@@ -83,6 +83,7 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && s_touch.HasValue; }
 		public static int touchCount { get { return s_touch.HasValue ? 1 : 0; } }
+		public static Vector3 mousePosition { get { return s_touch.HasValue ? (Vector3)s_touch.Value.position : Vector3.zero; } }
 		public static Touch[] touches { get { return s_touch.HasValue ? new[] { s_touch.Value } : new Touch[0]; } }
 	}
 
