@@ -326,8 +326,6 @@ public class UIPanelUpgrade : UIPanelBasic
 		m_contentArmy = db;
 		m_contentHead = null;
 
-		m_btnUpgrade.GetComponentInChildren<UISprite>().spriteName = "alert_upgrade00@2x";
-
 		int ix = db.GetIndex();
 
 		int sLv = db.GetLv;
