@@ -140,8 +140,8 @@ public class GameLogo : GameBasic {
 	        //POST 방식으로 보냅니다
 	        WWWForm form = new WWWForm();
 	        form.AddField("deviceType", (int)define._OSType);
-	        form.AddField("gameName", "Bloody Alice Defence");
-	        form.AddField("buildNo", 222);
+	        form.AddField("gameName", define._AppName);
+	        form.AddField("buildNo", define.BUILD_VERSION);
 
 	        WWW www = new WWW("http://resources.example/resourceversioncheck", form);
 				
@@ -173,7 +173,7 @@ public class GameLogo : GameBasic {
 				{
 					bool isServiceEnable = Convert.ToBoolean((string)jsonArray[i]["isServiceEnable"]);
 					string title = Convert.ToString((string)jsonArray[i]["Title"]);
-					if(isServiceEnable && !title.Equals("Bloody Alice Defence"))
+					if(isServiceEnable && !title.Equals(define._AppName))
 					{
 						GameDefine.iGameMoreInfo game;
 						game.AppID = Convert.ToString((string)jsonArray[i]["AppID"]);

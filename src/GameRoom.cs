@@ -106,10 +106,10 @@ public class GameRoom : GameBasic {
 		set_waveLock();
 		
 		// 보상으로 받은값의 데이터를 위한 nil처리 
-        if (PlayerPrefs.HasKey("CagI_tXHmwoQAhAT"))
+        if (PlayerPrefs.HasKey(define.KEY_UPDATE_REWARD))
         {
             ShowMessageBox(define.Instance.get_string(65));
-            PlayerPrefs.DeleteKey("CagI_tXHmwoQAhAT");
+            PlayerPrefs.DeleteKey(define.KEY_UPDATE_REWARD);
         }
         else if (m_isreview) {
             if (Application.internetReachability != NetworkReachability.NotReachable) {
@@ -185,7 +185,7 @@ public class GameRoom : GameBasic {
 	    if(m_panelMsgBox == null || !m_panelMsgBox.gameObject.activeSelf) {
 	      if (Input.GetKeyUp(KeyCode.Escape)) {
 			string message = "Are you sure quit?";
-			ShowMessageBox(null, message, UIPanelMessageBox.ETYPE.YesNo, 110);
+			ShowMessageBox(null, message, UIPanelMessageBox.ETYPE.YesNo, (int)define.MESSAGELIST.MSG_QUIT_APPLICATION);
 	      }
 	    }
 	}
@@ -290,7 +290,7 @@ public class GameRoom : GameBasic {
 
 		//슈퍼 무기
 		if(stage == 30) {
-			if(define.get_alice_weapon_buy(0) == 100 || define.get_alice_weapon_buy(1) == 100) {
+			if(define.get_alice_weapon_buy(0) == (int)define.WeaponLv.weapon_lv1 || define.get_alice_weapon_buy(1) == (int)define.WeaponLv.weapon_lv1) {
                 show_notify_newtool("Unlocked", "alice_skill12_2", "Super Weapons", "Excalibur.\nThe sword of the legendary that King\nArthur is said to have been used.\n\nSuper ShotGun.\nThe Powerful Shotgun made by the\npower of magic." );
 			}
 		}
@@ -393,7 +393,7 @@ public class GameRoom : GameBasic {
 	      define._isreview = 1;
 	      define.Instance.save_information();
         }
-	    else if(attribute == 110) {
+	    else if(attribute == (int)define.MESSAGELIST.MSG_QUIT_APPLICATION) {
 	      Application.Quit();
 	    }
 	}

@@ -979,7 +979,7 @@ public class GameRuns : GameBasic
         {
             if (Input.GetKeyUp(KeyCode.Escape))
             {
-                ShowMessageBox(null, "Are you sure quit?", UIPanelMessageBox.ETYPE.YesNo, 110);
+                ShowMessageBox(null, "Are you sure quit?", UIPanelMessageBox.ETYPE.YesNo, (int)define.MESSAGELIST.MSG_QUIT_APPLICATION);
             }
         }
     }
@@ -1203,7 +1203,7 @@ public class GameRuns : GameBasic
         // A full-page ad is shown at most once every 10 minutes, unless this is the second
         // finished stage inside that window, which resets the counter.
         float timediff = Time.realtimeSinceStartup - define._lastTimeAdMobShow;
-        if (timediff < 10 * 60f)
+        if (timediff < define.MAX_TIME_ADMOBSHOW)
         {
             _admobShowCount++;
             if (_admobShowCount < 2)
@@ -1466,7 +1466,7 @@ public class GameRuns : GameBasic
 
     public override void ResponseMessageBox(int attribute)
     {
-        if(attribute== 110)
+        if(attribute == (int)define.MESSAGELIST.MSG_QUIT_APPLICATION)
         {
             Application.Quit();
         }

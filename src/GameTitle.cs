@@ -68,7 +68,7 @@ public class GameTitle : GameBasic {
         define.Instance.AddClickEventListener(m_BtnResetYes, onClickResetYESNO);
         define.Instance.AddClickEventListener(m_BtnResetNo, onClickResetYESNO);
         
-        m_strVersion.text = "Ver 2.28";
+        m_strVersion.text = "Ver " + define.AppVersion;
 	}
 
     // Use this for initialization

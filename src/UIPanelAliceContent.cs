@@ -99,10 +99,10 @@ public class UIPanelAliceContent : MonoBehaviour
 			
 			if( m_index == 7)
 			{
-				m_obCost.SetActive( define.get_alice_weapon_buy(0) < 200 );
+				m_obCost.SetActive( define.get_alice_weapon_buy(0) < (int)define.WeaponLv.weapon_lv2 );
 				m_strName.text	= define.Instance.get_string( (buyType == 0) ? 47 : 49 );
 
-				if (define.get_alice_weapon_buy (0) == 100 && define._stageno < 29)
+				if (define.get_alice_weapon_buy (0) == (int)define.WeaponLv.weapon_lv1 && define._stageno < 29)
 				{
 					m_obCost.SetActive (false);
 					m_strLv.gameObject.SetActive (true);
@@ -115,10 +115,10 @@ public class UIPanelAliceContent : MonoBehaviour
 			}
 			else
 			{
-				m_obCost.SetActive( define.get_alice_weapon_buy(1) < 200 );
+				m_obCost.SetActive( define.get_alice_weapon_buy(1) < (int)define.WeaponLv.weapon_lv2 );
 				m_strName.text	= define.Instance.get_string( (buyType == 0) ? 48 : 50 );
 
-				if (define.get_alice_weapon_buy (1) == 100 && define._stageno < 29)
+				if (define.get_alice_weapon_buy (1) == (int)define.WeaponLv.weapon_lv1 && define._stageno < 29)
 				{
 					m_obCost.SetActive (false);
 					m_strLv.gameObject.SetActive (true);
@@ -228,14 +228,14 @@ public class UIPanelAliceContent : MonoBehaviour
 			if( m_index == 7 )
 			{
 				portrait = (buyType == 0) ? "alice_skill09_1@2x" : "alice_skill11_1@2x";
-				if (buyType == 100 && define._stageno < 29) {
+				if (buyType == (int)define.WeaponLv.weapon_lv1 && define._stageno < 29) {
 					portrait = "alice_skill11_0@2x";
 				}
 			}
 			else if( m_index == 8 )
 			{
 				portrait = (buyType == 0) ? "alice_skill10_1@2x" : "alice_skill12_1@2x";
-				if (buyType == 100 && define._stageno < 29) {
+				if (buyType == (int)define.WeaponLv.weapon_lv1 && define._stageno < 29) {
 					portrait = "alice_skill12_0@2x";
 				}
 			}

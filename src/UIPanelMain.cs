@@ -78,8 +78,8 @@ public class UIPanelMain : UIPanelBasic
 			long ticks = long.Parse(PlayerPrefs.GetString("LastAdsVideoShowTime"));
 			GameRoom._LastAdsVideoShowTime = new System.DateTime(ticks);
 			int checkSeconds = (int)System.DateTime.Now.Subtract(GameRoom._LastAdsVideoShowTime).TotalSeconds;
-			if(checkSeconds < 4 * 60) {
-				GameRoom._MaxVideoTime = 4 * 60;
+			if(checkSeconds < GameRoom.CONST_SECONDTIME_VIDEO) {
+				GameRoom._MaxVideoTime = GameRoom.CONST_SECONDTIME_VIDEO;
 				m_objAdsVideoGoldFree.SetActive(false);
 				m_strRemainAdsVideoTime.gameObject.SetActive(true);
 			}
@@ -218,7 +218,7 @@ public class UIPanelMain : UIPanelBasic
 
 		// The show time is saved as a tick string so OnEnable can rebuild the cooldown later.
 		GameRoom._LastAdsVideoShowTime = System.DateTime.Now;
-		GameRoom._MaxVideoTime = 4 * 60;
+		GameRoom._MaxVideoTime = GameRoom.CONST_SECONDTIME_VIDEO;
 		PlayerPrefs.SetString("LastAdsVideoShowTime", GameRoom._LastAdsVideoShowTime.Ticks.ToString());
 
 		define.Instance.SendGoogleAnalytics( new GAEvent("GAME_ACTION", "Ads" , "Video"));

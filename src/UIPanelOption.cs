@@ -120,7 +120,7 @@ public class UIPanelOption : UIPanelBasic
 #endif
 		string signedID = string.IsNullOrEmpty(define.Instance.GetGameCenterIdnr()) ? "Unknow" : define.Instance.GetGameCenterIdnr();
 		string to = "bugreport@mail.example";
-		string subject = define.Instance.EscapeURL("Bloody Alice : " + platform + "2.28");
+		string subject = define.Instance.EscapeURL("Bloody Alice : " + platform + define.AppVersion);
 		string body = define.Instance.EscapeURL(SystemInfo.deviceModel + "_" + SystemInfo.deviceName + "_" + signedID +  "\r\n\n\n");
 		string mailTo = "mailto:" + to + "?subject=" + subject + "&body=" + body;
 
@@ -223,26 +223,26 @@ public class UIPanelOption : UIPanelBasic
 			lvHead[i] = define.get_headLv(i);
 		}
 
-		temp.Add("CagI_tXHmwoQAhAP" , define._isreview );
-		temp.Add("CagI_tXHmwoQAhAQ" , define._prologue );
-		temp.Add("CagI_tXHmwoQAhAR" , define._hard );
+		temp.Add(define.KEY_REVIEW , define._isreview );
+		temp.Add(define.KEY_PROLOGUE , define._prologue );
+		temp.Add(define.KEY_DIFF , define._hard );
 
-		temp.Add("CagI_tXHmwoQAhAA" , define._mhp );
-		temp.Add("CagI_tXHmwoQAhAB" , define._satk );
-		temp.Add("CagI_tXHmwoQAhAC" , define._gatk );
+		temp.Add(define.KEY_MHP , define._mhp );
+		temp.Add(define.KEY_SATK , define._satk );
+		temp.Add(define.KEY_GATK , define._gatk );
 
-		temp.Add("CagI_tXHmwoQAhAD" , define._recoveryhp );
-		temp.Add("CagI_tXHmwoQAhAE" , define._coin );
-		temp.Add("CagI_tXHmwoQAhAU" , define._totalcoin );
-		temp.Add("CagI_tXHmwoQAhAF" , define._stageno);
+		temp.Add(define.KEY_RESTOREHP , define._recoveryhp );
+		temp.Add(define.KEY_COIN , define._coin );
+		temp.Add(define.KEY_TOTALCOIN , define._totalcoin );
+		temp.Add(define.KEY_STAGENO , define._stageno);
 		
-		temp.Add("CagI_tXHmwoQAhAG" , define.get_alice_weapon_buy(0));
-		temp.Add("CagI_tXHmwoQAhAH" , define.get_alice_weapon_buy(1));
-		temp.Add("CagI_tXHmwoQAhAI" , define.Instance.ConvertIntArrToString(",",define._selected_skill) );
-		temp.Add("CagI_tXHmwoQAhAK" , define.Instance.ConvertIntArrToString(",",lvAlice) );
-		temp.Add("CagI_tXHmwoQAhAL" , define.Instance.ConvertIntArrToString(",",lvArmy) );
-		temp.Add("CagI_tXHmwoQAhAM" , define.Instance.ConvertIntArrToString(",",lvHead) );
-		temp.Add("CagI_tXHmwoQAhAN" , define.Instance.ConvertIntArrToString(",",define._selected_army) );
+		temp.Add(define.KEY_WEAPON_BUY0 , define.get_alice_weapon_buy(0));
+		temp.Add(define.KEY_WEAPON_BUY1 , define.get_alice_weapon_buy(1));
+		temp.Add(define.KEY_SELECT_SKILL , define.Instance.ConvertIntArrToString(",",define._selected_skill) );
+		temp.Add(define.KEY_SKILL_LV , define.Instance.ConvertIntArrToString(",",lvAlice) );
+		temp.Add(define.KEY_ARMY_LV , define.Instance.ConvertIntArrToString(",",lvArmy) );
+		temp.Add(define.KEY_HOUSE_LV , define.Instance.ConvertIntArrToString(",",lvHead) );
+		temp.Add(define.KEY_SELECT_ARMY , define.Instance.ConvertIntArrToString(",",define._selected_army) );
 
 		string jsonGameData = Prime31.Json.encode(temp);
 		string compressed = define.GetCompressed(jsonGameData);
@@ -293,27 +293,27 @@ public class UIPanelOption : UIPanelBasic
 		string unCompressed = define.GetUnCompressed(gameData);
 		Dictionary<string, object> gameObjects = Prime31.Json.decode(unCompressed) as Dictionary<string, object>;
 
-		define._isreview = int.Parse(gameObjects["CagI_tXHmwoQAhAP"].ToString());
-		define._prologue = int.Parse(gameObjects["CagI_tXHmwoQAhAQ"].ToString());
-		define._hard = int.Parse(gameObjects["CagI_tXHmwoQAhAR"].ToString());
+		define._isreview = int.Parse(gameObjects[define.KEY_REVIEW].ToString());
+		define._prologue = int.Parse(gameObjects[define.KEY_PROLOGUE].ToString());
+		define._hard = int.Parse(gameObjects[define.KEY_DIFF].ToString());
 		GameRuns.m_regens.Clear();
 
-		define._mhp = int.Parse(gameObjects["CagI_tXHmwoQAhAA"].ToString());
-		define._satk = int.Parse(gameObjects["CagI_tXHmwoQAhAB"].ToString());
-		define._gatk = int.Parse(gameObjects["CagI_tXHmwoQAhAC"].ToString());
-		define._recoveryhp = float.Parse(gameObjects["CagI_tXHmwoQAhAD"].ToString());
-		define._coin = int.Parse(gameObjects["CagI_tXHmwoQAhAE"].ToString());
-		define._totalcoin = int.Parse(gameObjects["CagI_tXHmwoQAhAU"].ToString());
-		define._stageno = int.Parse(gameObjects["CagI_tXHmwoQAhAF"].ToString());
+		define._mhp = int.Parse(gameObjects[define.KEY_MHP].ToString());
+		define._satk = int.Parse(gameObjects[define.KEY_SATK].ToString());
+		define._gatk = int.Parse(gameObjects[define.KEY_GATK].ToString());
+		define._recoveryhp = float.Parse(gameObjects[define.KEY_RESTOREHP].ToString());
+		define._coin = int.Parse(gameObjects[define.KEY_COIN].ToString());
+		define._totalcoin = int.Parse(gameObjects[define.KEY_TOTALCOIN].ToString());
+		define._stageno = int.Parse(gameObjects[define.KEY_STAGENO].ToString());
 		
-		define.set_alice_weapon_buy(0,int.Parse(gameObjects["CagI_tXHmwoQAhAG"].ToString()) );
-		define.set_alice_weapon_buy(1,int.Parse(gameObjects["CagI_tXHmwoQAhAH"].ToString()) );
-		define._selected_skill = define.Instance.ConvertStringToIntArray(',', gameObjects["CagI_tXHmwoQAhAI"].ToString());
-		define._selected_army = define.Instance.ConvertStringToIntArray(',', gameObjects["CagI_tXHmwoQAhAN"].ToString());
+		define.set_alice_weapon_buy(0,int.Parse(gameObjects[define.KEY_WEAPON_BUY0].ToString()) );
+		define.set_alice_weapon_buy(1,int.Parse(gameObjects[define.KEY_WEAPON_BUY1].ToString()) );
+		define._selected_skill = define.Instance.ConvertStringToIntArray(',', gameObjects[define.KEY_SELECT_SKILL].ToString());
+		define._selected_army = define.Instance.ConvertStringToIntArray(',', gameObjects[define.KEY_SELECT_ARMY].ToString());
 		
-		int[] lvAlice = define.Instance.ConvertStringToIntArray(',', gameObjects["CagI_tXHmwoQAhAK"].ToString());
-		int[] lvArmy = define.Instance.ConvertStringToIntArray(',', gameObjects["CagI_tXHmwoQAhAL"].ToString());
-		int[] lvHead = define.Instance.ConvertStringToIntArray(',', gameObjects["CagI_tXHmwoQAhAM"].ToString());
+		int[] lvAlice = define.Instance.ConvertStringToIntArray(',', gameObjects[define.KEY_SKILL_LV].ToString());
+		int[] lvArmy = define.Instance.ConvertStringToIntArray(',', gameObjects[define.KEY_ARMY_LV].ToString());
+		int[] lvHead = define.Instance.ConvertStringToIntArray(',', gameObjects[define.KEY_HOUSE_LV].ToString());
 
 		for( int i = 0; i < 7; i++ )
 		{

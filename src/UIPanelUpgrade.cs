@@ -289,10 +289,10 @@ public class UIPanelUpgrade : UIPanelBasic
 		case 7:						// 미사일포
 			// Items 7 and 8 have no levels. They show type 4 when get_alice_weapon_buy is 200, or
 			// when it is 100 while _stageno < 29. Otherwise they show the buy view.
-			type = ((define.get_alice_weapon_buy(0) == 100 && define._stageno < 29)
-				 || (define.get_alice_weapon_buy(0) == 200) ? 4 : 6);
+			type = ((define.get_alice_weapon_buy(0) == (int)define.WeaponLv.weapon_lv1 && define._stageno < 29)
+				 || (define.get_alice_weapon_buy(0) == (int)define.WeaponLv.weapon_lv2) ? 4 : 6);
 
-			if( define.get_alice_weapon_buy(0) >= 100 )
+			if( define.get_alice_weapon_buy(0) >= (int)define.WeaponLv.weapon_lv1 )
 			{
 				// Overwrites string 22 (15 + 7) before ShowInfo reads it below as this item's
 				// explanation.
@@ -301,10 +301,10 @@ public class UIPanelUpgrade : UIPanelBasic
 			}
 			break;
 		case 8:						// 병아리포
-			type = ((define.get_alice_weapon_buy(1) == 100 && define._stageno < 29)
-				 || (define.get_alice_weapon_buy(1) == 200) ? 4 : 6);
+			type = ((define.get_alice_weapon_buy(1) == (int)define.WeaponLv.weapon_lv1 && define._stageno < 29)
+				 || (define.get_alice_weapon_buy(1) == (int)define.WeaponLv.weapon_lv2) ? 4 : 6);
 
-			if( define.get_alice_weapon_buy(1) >= 100 )
+			if( define.get_alice_weapon_buy(1) >= (int)define.WeaponLv.weapon_lv1 )
 			{
 				define.Instance.set_string(48, define.Instance.get_string(50));
 				define.Instance.set_string(23, define.Instance.get_string(25));
@@ -538,12 +538,12 @@ public class UIPanelUpgrade : UIPanelBasic
 			if( ix == 7 )
 			{
 				// A value other than 100 becomes 100, and 100 becomes 200.
-				define.set_alice_weapon_buy(0, (define.get_alice_weapon_buy(0) == 100 ? 200 : 100));
+				define.set_alice_weapon_buy(0, (define.get_alice_weapon_buy(0) == (int)define.WeaponLv.weapon_lv1 ? (int)define.WeaponLv.weapon_lv2 : (int)define.WeaponLv.weapon_lv1));
 			}
 			else
 			if( ix == 8 )
 			{
-				define.set_alice_weapon_buy(1, (define.get_alice_weapon_buy(1) == 100 ? 200 : 100));
+				define.set_alice_weapon_buy(1, (define.get_alice_weapon_buy(1) == (int)define.WeaponLv.weapon_lv1 ? (int)define.WeaponLv.weapon_lv2 : (int)define.WeaponLv.weapon_lv1));
 			}
 			else
 			{

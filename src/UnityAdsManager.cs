@@ -64,7 +64,7 @@ public class UnityAdsManager : MonoBehaviour
         UnityEngine.Advertisements.Advertisement.Initialize(m_strUnityAdsIdnr);
         Vungle.init("YOUR_VUNGLE_ANDROID_APP_ID", "YOUR_VUNGLE_IOS_APP_ID", String.Empty);
         string[] zoneIds = { m_strAdcolonyZone };
-        AdColony.Configure("2.28", m_strAdcolonyIdnr, zoneIds);
+        AdColony.Configure(define.AppVersion, m_strAdcolonyIdnr, zoneIds);
         Chartboost.CreateWithAppId(m_strChartboostAppIdnr, m_strChartboostSignautre);
     }
 
