@@ -14,7 +14,7 @@ public class AutoFade : MonoBehaviour
 	public bool m_isLoadScreen = false;
 	public bool m_didCheckLoading = false;
 	bool m_isLoading = false;
-	private string m_LevelIndex = "GameToChange";
+	private string m_LevelName = "GameToChange";
 
 	public float m_alpha=0;
 
@@ -112,9 +112,9 @@ public class AutoFade : MonoBehaviour
 			m_isLoading = true;
 			yield return new WaitForSeconds(1.0f);
 		}
-		GameToLobby.m_to_idx = m_LevelIndex;
+		GameToLobby.m_to_name = m_LevelName;
 		// Loads build index 0, not the target. The target name is handed over through
-		// GameToLobby.m_to_idx.
+		// GameToLobby.m_to_name.
 		Application.LoadLevel(0);
 		GC.Collect();
 		GC.WaitForPendingFinalizers();
@@ -148,7 +148,7 @@ public class AutoFade : MonoBehaviour
 		// A request made while a fade is running is dropped, not queued.
 		if (Fading)
 			return;
-        Instance.m_LevelIndex = aLevelName;
+        Instance.m_LevelName = aLevelName;
         Instance.StartFade(aFadeOutTime, aFadeInTime, aColor);
 	}
 }

@@ -60,22 +60,22 @@ public class GDefence : GObject {
 		m_type = type;
 		if (type == 0)
 		{
-			int golv = define.get_headLv(1)-1;
-			if (golv < 0)
-				golv = 0;
+			int lvidx = define.get_headLv(1)-1;
+			if (lvidx < 0)
+				lvidx = 0;
 
 			m_max_idletime = 1.0f;
-			m_atk = StaticData.HouseData.Instance.GetData[1].Point[golv].Int; 
+			m_atk = StaticData.HouseData.Instance.GetData[1].Point[lvidx].Int; 
 		}
 		else if (type == 1)
 		{
-			int golv = define.get_headLv(2)-1;
-			if (golv < 0)
-				golv = 0;
+			int lvidx = define.get_headLv(2)-1;
+			if (lvidx < 0)
+				lvidx = 0;
 
 			m_max_idletime = 5.0f;
 			m_range = 340;
-			m_atk = StaticData.HouseData.Instance.GetData[2].Point[golv].Int; 
+			m_atk = StaticData.HouseData.Instance.GetData[2].Point[lvidx].Int; 
 		}
 
 	}
@@ -193,10 +193,10 @@ public class GDefence : GObject {
 		{
 			if (m_type == 0)
 			{
-				GameObject gs = GameRuns.find_charobj ("prefabs/arrow00");
-				define.Instance.setPosition (gs.transform, transform.position.x, transform.position.y+32.0f, transform.position.z);
-				gs.SendMessage ("set_target", target, SendMessageOptions.DontRequireReceiver);
-				gs.SendMessage ("set_atkpoint", m_atk, SendMessageOptions.DontRequireReceiver);
+				GameObject arrow = GameRuns.find_charobj ("prefabs/arrow00");
+				define.Instance.setPosition (arrow.transform, transform.position.x, transform.position.y+32.0f, transform.position.z);
+				arrow.SendMessage ("set_target", target, SendMessageOptions.DontRequireReceiver);
+				arrow.SendMessage ("set_atkpoint", m_atk, SendMessageOptions.DontRequireReceiver);
 			}
 			else
 			{
@@ -216,10 +216,10 @@ public class GDefence : GObject {
 							obj.addFlag (GObject.EF_BLOW);
 
 						Vector3 v = target.transform.position;
-						GameObject bt = GameRuns.find_charobj("prefabs/blood00@2x");
-						bt.transform.position = new Vector3(v.x, v.y+40, v.z);
-						bt.transform.localScale = new Vector3(1.0f*define.rbd, 1.0f*define.rbd, 1.0f);
-						bt.SendMessage ("initialize", false, SendMessageOptions.DontRequireReceiver);
+						GameObject blood = GameRuns.find_charobj("prefabs/blood00@2x");
+						blood.transform.position = new Vector3(v.x, v.y+40, v.z);
+						blood.transform.localScale = new Vector3(1.0f*define.rbd, 1.0f*define.rbd, 1.0f);
+						blood.SendMessage ("initialize", false, SendMessageOptions.DontRequireReceiver);
 					}
 				}
 			}

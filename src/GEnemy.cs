@@ -303,7 +303,7 @@ public class GEnemy : GObject
 				// Kinds 2 and 3 first find the nearest living Army unit within range. Kind 2 then
 				// hits every living Army unit within 25 of it, and kind 3 hits that one unit only.
 				float dist	= 100000;
-				GameObject	shost	= null;
+				GameObject	closest	= null;
 				GameObject[] results = GameObject.FindGameObjectsWithTag("Army");
 				foreach(GameObject obj in results)
 				{
@@ -311,18 +311,18 @@ public class GEnemy : GObject
 					GObject s = obj.GetComponent<GObject>();
 					if( (diff < 0)&& (Mathf.Abs(diff) < m_range) && (Mathf.Abs(diff) < dist)&& (s.m_chp > 0))
 					{
-						shost	= obj;
+						closest	= obj;
 						dist	= Mathf.Abs(diff);
 					}
 				}
-				if(shost != null)
+				if(closest != null)
 				{
 					if(m_kind == 2)
 					{
 						foreach(GameObject obj in results)
 						{
 							GObject o = obj.GetComponent<GObject>();
-							float dist2 = obj.transform.position.x - shost.transform.position.x;
+							float dist2 = obj.transform.position.x - closest.transform.position.x;
 							if(Mathf.Abs(dist2) < 25 && (o.m_chp > 0))
 							{
 								m_hits.Add(o);
@@ -331,7 +331,7 @@ public class GEnemy : GObject
 					}
 					else
 					{
-						m_hits.Add(shost.GetComponent<GObject>());
+						m_hits.Add(closest.GetComponent<GObject>());
 					}
 				}
 			}
@@ -458,7 +458,7 @@ public class GEnemy : GObject
 			if(m_kind == 2 || m_kind == 3)
 			{
 				float dist	= 100000;
-				GameObject	shost	= null;
+				GameObject	closest	= null;
 				GameObject[] results = GameObject.FindGameObjectsWithTag("Mob");
 				foreach(GameObject obj in results)
 				{
@@ -469,21 +469,21 @@ public class GEnemy : GObject
 					if((diff > 0) && (diff <= m_range) && (s.m_chp > 0) && (diff < dist))
 					{
 						dist	= diff;
-						shost	= obj;
+						closest	= obj;
 					}
 				}
-				if(shost != null)
+				if(closest != null)
 				{
 					if(m_kind == 3)	// 궁수는 가장 가까운 적 하나만
 					{
-						m_hits.Add(shost.GetComponent<GObject>());
+						m_hits.Add(closest.GetComponent<GObject>());
 					}
 					else
 					{
 						foreach(GameObject obj in results)
 						{
 							GObject o = obj.GetComponent<GObject>();
-							float dist2 = obj.transform.position.x - shost.transform.position.x;
+							float dist2 = obj.transform.position.x - closest.transform.position.x;
 							if(Mathf.Abs(dist2) <= 25 && (o.m_chp > 0))
 							{
 								m_hits.Add(o);
@@ -800,12 +800,12 @@ public class GEnemy : GObject
 				for(int i = 0; i < drap; i++)
 				{
 				string	itemName	= string.Empty;
-				int		kind50		= Random.Range(0, 100);	// 70% 확률로 coin, 20% 확률로 식사, 나머지는 빈값
-				if(kind50 < 70)
+				int		itemroll		= Random.Range(0, 100);	// 70% 확률로 coin, 20% 확률로 식사, 나머지는 빈값
+				if(itemroll < 70)
 				{
 					itemName	= "prefabs/dropitem_coin@2x";
 				}
-				else if(kind50 < 90)
+				else if(itemroll < 90)
 				{
 					itemName	= "prefabs/dropitem_bread@2x";
 				}

@@ -117,9 +117,9 @@ public class GPlayer : GObject
 		m_originscale = transform.localScale.y;
 		// Max HP comes from the stat row for sword level minus 1, clamped at 0, and she starts at
 		// full HP.
-		int divison = define.get_alice_skillLv((int)define.WeaponIdx.weapon_sword) - 1;
-		if (divison < 0) divison = 0;
-		m_chp = m_mhp = StaticData.AliceData.Instance.hp.Point[divison].Int;
+		int lvidx = define.get_alice_skillLv((int)define.WeaponIdx.weapon_sword) - 1;
+		if (lvidx < 0) lvidx = 0;
+		m_chp = m_mhp = StaticData.AliceData.Instance.hp.Point[lvidx].Int;
 	}
 
 	void set_change_weapon()
@@ -180,14 +180,14 @@ public class GPlayer : GObject
 			int min_pixel = atk_type == 0 ? (int)m_range : 0;
 			foreach (GameObject item in enemy)
 			{
-				GEnemy geneny = item.GetComponent<GEnemy>();
+				GEnemy genemy = item.GetComponent<GEnemy>();
 				float distance = item.transform.position.x - transform.position.x;
 				if (distance < 0) continue;
 				// A far shot is refused outright when any enemy ahead is within near range, so the
 				// near attack handles it instead.
 				if (atk_type == 0 && distance <= min_pixel) return 0;
 
-				if(geneny.m_chp > 0)
+				if(genemy.m_chp > 0)
 				if (transform.localScale.x < 0 && distance >= min_pixel && distance <= pixel && distance < dist)
 				{
 					dist = distance;
@@ -734,14 +734,14 @@ public class GPlayer : GObject
 	/// </summary>
 	void StartAttack(EasyMotion2D.SpriteAnimationEvent evt)
 	{
-		int divison = define.get_alice_skillLv((int)define.WeaponIdx.weapon_sword) - 1;
-		if (divison < 0) divison = 0;
+		int lvidx = define.get_alice_skillLv((int)define.WeaponIdx.weapon_sword) - 1;
+		if (lvidx < 0) lvidx = 0;
 		int att_type = evt.intParameter;
 		int gdamage = 0;
 		if(att_type == 0)
-			gdamage = StaticData.AliceData.Instance.gatt.Point[divison].Int;
+			gdamage = StaticData.AliceData.Instance.gatt.Point[lvidx].Int;
 		else if (att_type == 1)
-			gdamage = StaticData.AliceData.Instance.catt.Point[divison].Int;
+			gdamage = StaticData.AliceData.Instance.catt.Point[lvidx].Int;
 
 		// 케익 능력치 계산
 		if (m_timer_cake > 0) gdamage = Mathf.RoundToInt(gdamage * (StaticData.AliceData.Instance.cake.Point[define.get_alice_skillLv((int)define.alicechar.cake) - 1].Int * 0.01f));
@@ -775,9 +775,9 @@ public class GPlayer : GObject
 			GameObject closest = null;
 			foreach (GameObject item in enemy)
 			{
-				GEnemy geneny = item.GetComponent<GEnemy>();
+				GEnemy genemy = item.GetComponent<GEnemy>();
 				float distance = item.transform.position.x - transform.position.x;
-				if (distance > 0 && distance < pixel && distance < dist && geneny.m_chp > 0)
+				if (distance > 0 && distance < pixel && distance < dist && genemy.m_chp > 0)
 				{
 					dist = distance;
 					closest = item;
@@ -884,9 +884,9 @@ public class GPlayer : GObject
 				GameObject closest = null;
 				foreach (GameObject item in enemy)
 				{
-					GEnemy geneny = item.GetComponent<GEnemy>();
+					GEnemy genemy = item.GetComponent<GEnemy>();
 					float distance = item.transform.position.x - transform.position.x;
-					if (distance > 0 && distance < pixel && distance < dist && geneny.m_chp > 0)
+					if (distance > 0 && distance < pixel && distance < dist && genemy.m_chp > 0)
 					{
 						dist = distance;
 						closest = item;
@@ -897,9 +897,9 @@ public class GPlayer : GObject
 				{
 					foreach (GameObject item in enemy)
 					{
-						GEnemy geneny = item.GetComponent<GEnemy>();
+						GEnemy genemy = item.GetComponent<GEnemy>();
 						float diff = item.transform.position.x - closest.transform.position.x;
-						if (Mathf.Abs(diff) < 100 && geneny.m_chp > 0)
+						if (Mathf.Abs(diff) < 100 && genemy.m_chp > 0)
 						{
 							item.SendMessage("set_damage", gdamage, SendMessageOptions.DontRequireReceiver);
 							GameObject blood = GameRuns.create_effect("prefabs/blood01@2x", item.transform.position.x, item.transform.position.y + 40, item.transform.position.z);
@@ -923,12 +923,12 @@ public class GPlayer : GObject
 				int pixel = (int)(m_range * 1.5f);
 				foreach (GameObject item in enemy)
 				{
-					GEnemy geneny = item.GetComponent<GEnemy>();
+					GEnemy genemy = item.GetComponent<GEnemy>();
 					float distance = item.transform.position.x - transform.position.x;
-					if (distance > 0 && distance < pixel && geneny.m_chp > 0)
+					if (distance > 0 && distance < pixel && genemy.m_chp > 0)
 					{
 						item.SendMessage("set_damage", gdamage, SendMessageOptions.DontRequireReceiver);
-						if (Random.Range(0, 100) < 50) geneny.addFlag(EF_BLOW);
+						if (Random.Range(0, 100) < 50) genemy.addFlag(EF_BLOW);
 
 						GameObject blood = GameRuns.create_effect("prefabs/blood00@2x", item.transform.position.x, item.transform.position.y + 40, item.transform.position.z);
 						blood.transform.localScale = new Vector3(1 * define.rbd, 1 * define.rbd, 1);
@@ -947,9 +947,9 @@ public class GPlayer : GObject
 				List<GameObject> selections = new List<GameObject>(); 
 				foreach (GameObject item in enemy)
 				{
-					GEnemy geneny = item.GetComponent<GEnemy>();
+					GEnemy genemy = item.GetComponent<GEnemy>();
 					float distance = item.transform.position.x - transform.position.x;
-					if (distance > 0 && distance < pixel && geneny.m_chp > 0)
+					if (distance > 0 && distance < pixel && genemy.m_chp > 0)
 					{
 						selections.Add(item);
 					}
@@ -960,8 +960,8 @@ public class GPlayer : GObject
 					if (m_timer_cake > 0) gdamage = (int)(gdamage * 1.5f);
 					int target = Random.Range(0, selections.Count);
 					selections[target].SendMessage("set_damage", gdamage, SendMessageOptions.DontRequireReceiver);
-					GEnemy geneny = selections[target].GetComponent<GEnemy>();
-					if(Random.Range(0, 100) < 30) geneny.addFlag(EF_BLOW);
+					GEnemy genemy = selections[target].GetComponent<GEnemy>();
+					if(Random.Range(0, 100) < 30) genemy.addFlag(EF_BLOW);
 					Vector3 enemypos = selections[target].transform.position;
 					// These blood effects come from GameRuns.find_charobj and are re-initialised,
 					// rather than created with create_effect.
@@ -984,14 +984,14 @@ public class GPlayer : GObject
 				int pixel = (int)(m_range * 2.5f);
 				foreach (GameObject item in enemy)
 				{
-					GEnemy geneny = item.GetComponent<GEnemy>();
+					GEnemy genemy = item.GetComponent<GEnemy>();
 					float distance = item.transform.position.x - transform.position.x;
-					if (distance > 0 && distance < pixel && geneny.m_chp > 0)
+					if (distance > 0 && distance < pixel && genemy.m_chp > 0)
 					{
 						item.SendMessage("set_damage", gdamage, SendMessageOptions.DontRequireReceiver);
 						// Each hammer target gets a knockdown 30% of the time and a blow
 						// otherwise.
-						geneny.addFlag(Random.Range(0, 100) < 30 ? EF_KNOCKDOWN : EF_BLOW);
+						genemy.addFlag(Random.Range(0, 100) < 30 ? EF_KNOCKDOWN : EF_BLOW);
 						Vector3 enemypos = item.transform.position;
 						GameObject blood = GameRuns.find_charobj("prefabs/blood00@2x");
 						blood.transform.position = new Vector3(enemypos.x, enemypos.y + 40, enemypos.z);

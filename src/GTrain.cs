@@ -22,10 +22,10 @@ public class GTrain : GObject {
 		m_runs = GameObject.FindWithTag("GameState");
 		
 		m_targets = new List<int>();
-		GameObject[] obj = GameObject.FindGameObjectsWithTag("Mob");
-		foreach (GameObject find in obj) {
-			GObject mobs = find.GetComponent<GObject>();
-			m_targets.Add(mobs.m_idnr);
+		GameObject[] mobs = GameObject.FindGameObjectsWithTag("Mob");
+		foreach (GameObject find in mobs) {
+			GObject mob = find.GetComponent<GObject>();
+			m_targets.Add(mob.m_idnr);
 		}
 	}
 
@@ -49,28 +49,28 @@ public class GTrain : GObject {
 	//갱신을 행한다.
 	void Update()
 	{
-		GameObject[] obj = GameObject.FindGameObjectsWithTag("Mob");
+		GameObject[] mobs = GameObject.FindGameObjectsWithTag("Mob");
 		Vector3 vec = transform.position;
 		
 		//만일 움직일수 있는 상태가 되면 문제입니다.
 		if(m_stopmove == 0 ) {
 			vec.x +=  m_speed*Time.smoothDeltaTime;
 
-			foreach(GameObject find in obj) {
+			foreach(GameObject find in mobs) {
 				//만일 확인된 x 보다 어떤 경우는?
 				if(find.transform.position.x <= vec.x ) {
-					GObject mobs = find.GetComponent<GObject>();
+					GObject mob = find.GetComponent<GObject>();
 
 					//이미 확인된 경우는.
-					if(!find_target(mobs.m_idnr))
+					if(!find_target(mob.m_idnr))
 						continue;
 					
 					//변경합니다
-					m_atk	-= mobs.m_chp;
+					m_atk	-= mob.m_chp;
 					
-					int damage = mobs.m_chp;
+					int damage = mob.m_chp;
 					
-					if(mobs.m_kind == 9 || mobs.m_kind == 10 || mobs.m_kind == 11 || mobs.m_kind == 15) {
+					if(mob.m_kind == 9 || mob.m_kind == 10 || mob.m_kind == 11 || mob.m_kind == 15) {
 						damage /= 3;
 					}
 					

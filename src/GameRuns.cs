@@ -611,7 +611,7 @@ public class GameRuns : GameBasic
 
     void OnGUI()
 	{  
-		Vector3 ppp = GPlayer.m_cameraLayer01.WorldToScreenPoint(_housepos);
+		Vector3 housescreenpos = GPlayer.m_cameraLayer01.WorldToScreenPoint(_housepos);
 		
 		float px = 7.5f;
 		
@@ -623,11 +623,11 @@ public class GameRuns : GameBasic
 		
 		// Width of the home health bar in proportion to current health; the 1067x640 divisors
 		// scale pixel sizes to the screen.
-		float _percenttimer = (float)m_housechp / (float)m_housemhp;
-		float fy = define.screenheight - ppp.y - p_h * setting_h;
+		float hpratio = (float)m_housechp / (float)m_housemhp;
+		float fy = define.screenheight - housescreenpos.y - p_h * setting_h;
 		
-		define.Instance.DrawTextureWithTexCoords(GPlayer.m_texhp, ppp.x - p_w * setting_w, fy - 1, (p_w * 2) * setting_w, px * setting_h, 0.0f, 0.0f, 54, 6);
-		define.Instance.DrawTextureWithTexCoords(GPlayer.m_texhp, ppp.x - (p_w - 1) * setting_w, fy, (p_w * 2 - 2) * _percenttimer * setting_w, 6 * setting_h, 0.0f, 6, 54 * _percenttimer, 6);
+		define.Instance.DrawTextureWithTexCoords(GPlayer.m_texhp, housescreenpos.x - p_w * setting_w, fy - 1, (p_w * 2) * setting_w, px * setting_h, 0.0f, 0.0f, 54, 6);
+		define.Instance.DrawTextureWithTexCoords(GPlayer.m_texhp, housescreenpos.x - (p_w - 1) * setting_w, fy, (p_w * 2 - 2) * hpratio * setting_w, 6 * setting_h, 0.0f, 6, 54 * hpratio, 6);
 
 		if(AutoFade.Instance.m_didCheckLoading)
         {
@@ -669,36 +669,36 @@ public class GameRuns : GameBasic
 		m_labelSuccess[1].text = string.Format("{0}", m_takeGold);
 		m_labelSuccess[2].text = string.Format("{0}", m_cTotalGold);
 		
-		string ahmentid = string.Empty;
+		string achievementid = string.Empty;
 		if(define._stageno == 10 )
 		{
-			ahmentid = "ACHIEVEMENT_ID_STAGE_10";
+			achievementid = "ACHIEVEMENT_ID_STAGE_10";
 		}
 		else if(define._stageno == 20)
 		{
-			ahmentid = "ACHIEVEMENT_ID_STAGE_20";
+			achievementid = "ACHIEVEMENT_ID_STAGE_20";
 		}
 		else if(define._stageno == 30)
 		{
-			ahmentid = "ACHIEVEMENT_ID_STAGE_30";
+			achievementid = "ACHIEVEMENT_ID_STAGE_30";
 		}
 		else if(define._stageno == 40)
 		{
-			ahmentid = "ACHIEVEMENT_ID_STAGE_40";
+			achievementid = "ACHIEVEMENT_ID_STAGE_40";
 		}
 		else if(define._stageno == 50)
 		{
-			ahmentid = "ACHIEVEMENT_ID_STAGE_50";
+			achievementid = "ACHIEVEMENT_ID_STAGE_50";
 		}
 		else if(define._stageno == 60)
 		{
-			ahmentid = "ACHIEVEMENT_ID_STAGE_60";
+			achievementid = "ACHIEVEMENT_ID_STAGE_60";
 		}
 		
-		if(ahmentid.Length > 1)
+		if(achievementid.Length > 1)
 		{
-			PlayGameServices.unlockAchievement(ahmentid, true);
-			PlayGameServices.setAchievementSteps(ahmentid, 2);
+			PlayGameServices.unlockAchievement(achievementid, true);
+			PlayGameServices.setAchievementSteps(achievementid, 2);
 		}
 	}
 	

@@ -239,13 +239,13 @@ public class GameTitle : GameBasic {
         }
     }
 	
-	void LoadGameDataCallback(bool is_success, int error_code, string responcse_data)
+	void LoadGameDataCallback(bool is_success, int error_code, string response_data)
 	{
 		// The loading overlay is hidden first, for both success and failure.
 		m_Loading.SetActive (false);
 		if (is_success) 
 		{
-			UIPanelOption.LoadDataParser(responcse_data);
+			UIPanelOption.LoadDataParser(response_data);
 		} 
 		else 
 		{

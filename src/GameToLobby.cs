@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 public class GameToLobby : MonoBehaviour {
-	public static string m_to_idx = "GameLogo";
+	public static string m_to_name = "GameLogo";
 	// Use this for initialization
 	void Awake () {
 	}
@@ -12,13 +12,13 @@ public class GameToLobby : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Relay scene: it frees memory, then loads m_to_idx, which AutoFade sets before loading it.
+	/// Relay scene: it frees memory, then loads m_to_name, which AutoFade sets before loading it.
 	/// </summary>
 	void Start () {
         GC.Collect(); GC.WaitForPendingFinalizers();
         Resources.UnloadUnusedAssets();
 
-		Application.LoadLevel(m_to_idx);
+		Application.LoadLevel(m_to_name);
 	}
 
 

@@ -29,7 +29,7 @@ public class Server
 	private Dictionary<PacketType, KeyValuePair<string, bool>> dicRespondData = new Dictionary<PacketType, KeyValuePair<string, bool>>();
 
 	public delegate void VoidDelegate();
-    public delegate void ResponseCallback(bool is_success, int error_code, string responcse_data);
+    public delegate void ResponseCallback(bool is_success, int error_code, string response_data);
 
 	//-------------------------------------------------------
     public VoidDelegate mCallbackDisconnect = null;

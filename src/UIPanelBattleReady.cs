@@ -99,20 +99,20 @@ public class UIPanelBattleReady : UIPanelBasic {
 	/// Starting a battle needs at least one unit picked; with none the click is silently ignored.
 	/// </summary>
 	private void onClickBattle(GameObject go) {
-		int ArmyCount = 0;
+		int armyCount = 0;
 		for (int i=0; i<5; i++) {
-			if (define._selected_army[i] > 0) ArmyCount++;
+			if (define._selected_army[i] > 0) armyCount++;
 		}
 
-		if (ArmyCount < 1) {
+		if (armyCount < 1) {
 			return;
 		}
 
 		playSound(5);
 
 		// Any positive _hard counts as hard mode for the analytics label, e.g. "hard, stgno:3".
-		string damageMode = define._hard > 0 ? "hard" : "normal";
-		string eventLabel = string.Format("{0}, stgno:{1}", damageMode, define._stageno);
+		string difficulty = define._hard > 0 ? "hard" : "normal";
+		string eventLabel = string.Format("{0}, stgno:{1}", difficulty, define._stageno);
 		define.Instance.SendGoogleAnalytics ( new GAEvent("GAME_ACTION", "Battle Begin", eventLabel) );
 
 		// Selections are saved before the fade so the battle scene loads with the current picks.

@@ -251,7 +251,7 @@ public class UIPanelOption : UIPanelBasic
 		}
 	}
 
-	static void SaveGameDataCallback(bool is_success, int error_code, string responcse_data) {
+	static void SaveGameDataCallback(bool is_success, int error_code, string response_data) {
 		if( GameRoom.GetRoom() != null) {
 			GameRoom.GetRoom().LoadingWindowActivity(false );
 
@@ -273,11 +273,11 @@ public class UIPanelOption : UIPanelBasic
 		Server.Instance.ReqLoadGameData(define.Instance.GetGameCenterIdnr() , LoadGameDataCallback);
 	}
 
-	void LoadGameDataCallback(bool is_success, int error_code, string responcse_data) {
+	void LoadGameDataCallback(bool is_success, int error_code, string response_data) {
 		GameRoom.GetRoom().LoadingWindowActivity(false );
 		
 		if(is_success)  {
-			LoadDataParser(responcse_data);
+			LoadDataParser(response_data);
 		}
 		else 	{
 			if( GameRoom.GetRoom() != null) {

@@ -104,9 +104,9 @@ public class UIPanelTutorial : MonoBehaviour
 		if( m_step == 2 )
 		{
 			GameObject[] objs = GameObject.FindGameObjectsWithTag("Mob");
-			foreach( GameObject temp in objs )
+			foreach( GameObject mob in objs )
 			{
-				float distance = temp.transform.position.x - m_player.transform.position.x;
+				float distance = mob.transform.position.x - m_player.transform.position.x;
 
 				// Only mobs ahead of the player count. The limit uses integer screen pixels: a
 				// 1280-wide screen gives 1280/2 - 100 = 540.

@@ -38,7 +38,7 @@ public class UnityAdsManager : MonoBehaviour
     string m_strAdcolonyIdnr;
     string m_strAdcolonyZone;
     string m_strChartboostAppIdnr;
-    string m_strChartboostSignautre;
+    string m_strChartboostSignature;
     bool m_isSuccessChartboost;
     
     void Awake()
@@ -48,7 +48,7 @@ public class UnityAdsManager : MonoBehaviour
         m_strAdcolonyIdnr = "YOUR_ADCOLONY_APP_ID";
         m_strAdcolonyZone = "YOUR_ADCOLONY_ZONE_ID";
         m_strChartboostAppIdnr = "YOUR_CHARTBOOST_APP_ID";
-        m_strChartboostSignautre = "YOUR_CHARTBOOST_APP_SIGNATURE";
+        m_strChartboostSignature = "YOUR_CHARTBOOST_APP_SIGNATURE";
         DontDestroyOnLoad(gameObject);
     }
 
@@ -65,7 +65,7 @@ public class UnityAdsManager : MonoBehaviour
         Vungle.init("YOUR_VUNGLE_ANDROID_APP_ID", "YOUR_VUNGLE_IOS_APP_ID", String.Empty);
         string[] zoneIds = { m_strAdcolonyZone };
         AdColony.Configure(define.AppVersion, m_strAdcolonyIdnr, zoneIds);
-        Chartboost.CreateWithAppId(m_strChartboostAppIdnr, m_strChartboostSignautre);
+        Chartboost.CreateWithAppId(m_strChartboostAppIdnr, m_strChartboostSignature);
     }
 
     void OnEnable()

@@ -184,12 +184,12 @@ public class define
 		if (KEY_CHAIN.Length < 2)
 		{
 			string identifier = SystemInfo.deviceUniqueIdentifier;
-			identifier = FindIdendifierChain(identifier);
+			identifier = FindIdentifierChain(identifier);
 			KEY_CHAIN = "_" + XOR_EncryptDecrypt(identifier, 6799u);
 		}
 	}
 
-	private string FindIdendifierChain(string strCurrentKey)
+	private string FindIdentifierChain(string strCurrentKey)
 	{
 		string identifier = strCurrentKey;
 		if (PlayerPrefs.HasKey(KEY_COIN))
@@ -500,7 +500,7 @@ public class define
 		}
 
 		string strIsReview		= _isreview + KEY_CHAIN;
-		string strPurchase		= _prologue + KEY_CHAIN;
+		string strPrologue		= _prologue + KEY_CHAIN;
 		string strDiff			= _hard + KEY_CHAIN;
 		string strPurchase2		= _ispurchase + KEY_CHAIN;
 		string strMhp			= _mhp + KEY_CHAIN;
@@ -522,7 +522,7 @@ public class define
 		PlayerPrefs.SetInt(KEY_VERSION, BUILD_VERSION);
 
 		PlayerPrefs.SetString(KEY_REVIEW, AES_Encrypt(strIsReview));
-		PlayerPrefs.SetString(KEY_PROLOGUE, AES_Encrypt(strPurchase));
+		PlayerPrefs.SetString(KEY_PROLOGUE, AES_Encrypt(strPrologue));
 		PlayerPrefs.SetString(KEY_DIFF, AES_Encrypt(strDiff));
 		PlayerPrefs.SetString(KEY_PURCHASE, AES_Encrypt(strPurchase2));
 		PlayerPrefs.SetString(KEY_MHP, AES_Encrypt(strMhp));
@@ -807,11 +807,11 @@ public class define
 		_prologue = PlayerPrefs.GetInt("prologue", 0);
 		_hard = PlayerPrefs.GetInt("hard", 0);
 		StreamReader stream = new System.IO.StreamReader(define.dataPath + "/" + "lang_alice.dat");
-		string dataPath = stream.ReadToEnd();
+		string encrypted = stream.ReadToEnd();
 		stream.Close();
-		if (dataPath != null && dataPath.Length > 0)
+		if (encrypted != null && encrypted.Length > 0)
 		{
-			string content = PnixCommon.PushEncryptor.Decrypt(dataPath);
+			string content = PnixCommon.PushEncryptor.Decrypt(encrypted);
 			
 			MemoryStream data = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(content));
 			System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
@@ -936,7 +936,7 @@ public class define
 		return Mathf.Atan2(bx * ay - by * ax, bx * ax + by * ay);
 	}
 	
-	private Rect m_rect0, m_coods;
+	private Rect m_rect0, m_coords;
 
 	public void DrawTextureWithTexCoords(Texture tex, float x, float y, float w, float h, float u, float v, float uw, float vw)
 	{
@@ -944,8 +944,8 @@ public class define
 		float height	= (float)tex.height;
 
 		m_rect0.Set(x, y, w, h);
-		m_coods.Set(u / width, (tex.height - (v + vw)) / height, uw / width, vw / height);
-		GUI.DrawTextureWithTexCoords(m_rect0, tex, m_coods, true);
+		m_coords.Set(u / width, (tex.height - (v + vw)) / height, uw / width, vw / height);
+		GUI.DrawTextureWithTexCoords(m_rect0, tex, m_coords, true);
     }
 	
 	public void SubmitScreenRatio(Camera[] cameras)

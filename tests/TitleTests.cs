@@ -59,7 +59,7 @@ public class TitleTests : GameTest
 		Run("click m_btnYes");
 		Engine.Reset();
 		Stage.Install();
-		GameToLobby.m_to_idx = "GameLogo";
+		GameToLobby.m_to_name = "GameLogo";
 		BootTo("GameLogo", 1);
 		Engine.Step();
 		Assert.False(Shown("PanelProsivion/m_btnOK"));
