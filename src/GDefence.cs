@@ -201,7 +201,7 @@ public class GDefence : GObject {
 			else
 			{
 				Vector3 v1 = target.transform.position;
-				Instantiate (Resources.Load("prefabs/cannonEF@2x"), new Vector3(v1.x, v1.y, v1.z), Quaternion.identity);
+				Instantiate (Resources.Load("prefabs/cannonEF@2x"), v1, Quaternion.identity);
 				foreach (GameObject g in gos)
 				{
 					GEnemy obj = g.GetComponent<GEnemy>();

@@ -247,7 +247,7 @@ public class GEnemy : GObject
 						float diff = obj.transform.position.x - pos.x;
 						// This uses the absolute distance, so units on either side within range
 						// are candidates.
-						if( Mathf.Abs(Mathf.Abs(diff)) < m_range )
+						if( Mathf.Abs(diff) < m_range )
 						{
 							GObject s = obj.GetComponent<GObject>();
 							if(s.m_chp <= 0)
@@ -839,7 +839,7 @@ public class GEnemy : GObject
 		{
 			// Integer results: 10 / 1.5 gives 6, and 2 / 3 gives 0, which is then raised to the
 			// minimum of 1.
-			hitpoint	= (int)((float)hitpoint / 1.5f);
+			hitpoint	= (int)(hitpoint / 1.5f);
 		}
 		else if(m_type == 0 && m_kind == 12)	// LICH
 		{
@@ -964,7 +964,7 @@ public class GEnemy : GObject
 						{
 							// While m_no4Enable is set, kind 0 deals 1.5 times damage and archers
 							// deal double.
-							atk	= (int)((float)m_atk * 1.5f);
+							atk	= (int)(m_atk * 1.5f);
 						}
 						else if(m_kind == 3)
 						{
@@ -977,7 +977,7 @@ public class GEnemy : GObject
 						GameObject arrow = GameRuns.find_charobj(GameRuns.m_no4Enable > 0 ? "prefabs/arrow01" : "prefabs/arrow00");
 						// Arrows spawn 32 above the archer, and damage is delivered through
 						// set_target and set_atkpoint on the arrow.
-						arrow.transform.position = new Vector3(gameObject.transform.position.x + 0, gameObject.transform.position.y + 32, gameObject.transform.position.z);
+						arrow.transform.position = new Vector3(gameObject.transform.position.x, gameObject.transform.position.y + 32, gameObject.transform.position.z);
 						arrow.SendMessage("set_target", obj, SendMessageOptions.DontRequireReceiver);
 						arrow.SendMessage("set_atkpoint", atk, SendMessageOptions.DontRequireReceiver);
 						

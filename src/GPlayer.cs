@@ -388,7 +388,7 @@ public class GPlayer : GObject
 			m_bloodscreen.alpha = alpha;
 		}
 
-		if (m_successtext.gameObject.activeSelf && m_successtext.gameObject.activeSelf && m_successtext.alpha < 1)
+		if (m_successtext.gameObject.activeSelf && m_successtext.alpha < 1)
 		{
 			// 0.5 alpha per second gives a fade of about 2 s before the clear window is requested.
 			m_successtext.alpha += Time.smoothDeltaTime * 0.5f;

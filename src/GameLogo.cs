@@ -103,7 +103,7 @@ public class GameLogo : GameBasic {
 		}
 		
 		float backup = m_timer;
-		m_timer += Time.smoothDeltaTime;;
+		m_timer += Time.smoothDeltaTime;
 		
 		if(m_state == 0)
 		{

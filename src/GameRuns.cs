@@ -307,7 +307,6 @@ public class GameRuns : GameBasic
 		
 		set_labeltext();
 				
-		m_regen = null;
 		m_regen = new _Regen();
         read_regeninfos(m_regens);
 
@@ -660,8 +659,7 @@ public class GameRuns : GameBasic
 		}
 		
         m_objSuccess.SetActive(true);
-		int tempstage = define._stageno;
-		int collected = CommonDefine.GetAwardCoin(m_mobkillcount, tempstage);
+		int collected = CommonDefine.GetAwardCoin(m_mobkillcount, define._stageno);
 		m_cTotalGold += collected;
 		
 		m_labelSuccess[0].text = string.Empty+collected;
@@ -876,7 +874,6 @@ public class GameRuns : GameBasic
                     // than 30% of the current wave's totalcount.
                     if (mobs.Length < (int)(m_regen.totalcount * 0.3f))
                 {
-                        m_regen = null;
                         m_regen = new _Regen();
 
                         int rushidx = m_rushno[0] - 1;
@@ -1271,9 +1268,7 @@ public class GameRuns : GameBasic
 		
 		if(type == 0)
 		{
-			int tempstage = define._stageno;
-			
-			int addcoin = CommonDefine.GetKillCoin(tempstage);
+			int addcoin = CommonDefine.GetKillCoin(define._stageno);
 			m_takeGold += addcoin;
 			m_cTotalGold += addcoin;
 		}
@@ -1305,8 +1300,8 @@ public class GameRuns : GameBasic
 
     void onClickActionSkill(GameObject go)
     {
-        if((int)GPlayer.m_state >= (int)GPlayer.PlayerState.State_Down ||
-		  (int)GPlayer.m_changestate >= (int)GPlayer.PlayerState.State_Down)
+        if(GPlayer.m_state >= GPlayer.PlayerState.State_Down ||
+		  GPlayer.m_changestate >= GPlayer.PlayerState.State_Down)
         {
             return;
         }

@@ -232,11 +232,7 @@ public class GameTitle : GameBasic {
     /// Returns the Localization key for the "not signed in" message.
     /// </summary>
     string GetCenterKey() {
-        {
-            string agent = "NotLoginGameCenter";
-            agent = "NotLoginPlayGame";
-            return agent;
-        }
+        return "NotLoginPlayGame";
     }
 	
 	void LoadGameDataCallback(bool is_success, int error_code, string response_data)

@@ -28,10 +28,9 @@ public class UIPanelAdsReward : UIPanelBasic
 		define._coin += addcoin;
 		define.Instance.save_information();
 
-		UILabel label = m_strRewardNum[0];
 		string rewardtext = "+ " + addcoin;
 		m_strRewardNum[1].text = rewardtext;
-		label.text = rewardtext;
+		m_strRewardNum[0].text = rewardtext;
 	}
 
     void onClickExit( GameObject go )

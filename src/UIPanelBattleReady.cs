@@ -51,7 +51,7 @@ public class UIPanelBattleReady : UIPanelBasic {
 		for (int i=0; i<10; i++) {
 			// Units the player has no level in stay hidden; every disable overlay is cleared first
 			// and re-applied below only for units already picked.
-			NGUITools.SetActive(m_btnWillselect_army[i].gameObject, (define.get_armyLv(i) > 0) ? true : false);
+			NGUITools.SetActive(m_btnWillselect_army[i].gameObject, define.get_armyLv(i) > 0);
 			NGUITools.SetActive(m_willselect_army_disable[i].gameObject, false);
 		}
 
@@ -73,7 +73,7 @@ public class UIPanelBattleReady : UIPanelBasic {
 		for (int i=0; i<6; i++) {
 			// Skill levels are queried with a 1-based id (i+1), unlike get_armyLv, which takes the
 			// 0-based index.
-			NGUITools.SetActive(m_btnWillselect_skill[i].gameObject, (define.get_alice_skillLv(i+1) > 0) ? true : false);
+			NGUITools.SetActive(m_btnWillselect_skill[i].gameObject, define.get_alice_skillLv(i+1) > 0);
 			NGUITools.SetActive(m_willselect_skill_disable[i].gameObject, false);
 		}
 
@@ -162,7 +162,7 @@ public class UIPanelBattleReady : UIPanelBasic {
 
 				// Every slot is redrawn because compaction can move a pick to a different slot.
 				for (int i=0; i<5; i++) {
-					NGUITools.SetActive(m_btnDidselect_army[i].gameObject, (define._selected_army[i] > 0) ? true : false);
+					NGUITools.SetActive(m_btnDidselect_army[i].gameObject, define._selected_army[i] > 0);
 
 					if (define._selected_army[i] > 0) {
 						string spriteName = string.Format("army{0:00}_2@2x", define._selected_army[i]);
@@ -247,7 +247,7 @@ public class UIPanelBattleReady : UIPanelBasic {
 				}
 
 				for (int i=0; i<2; i++) {
-					NGUITools.SetActive(m_btnDidselect_skill[i].gameObject, (define._selected_skill[i] > 0) ? true : false);
+					NGUITools.SetActive(m_btnDidselect_skill[i].gameObject, define._selected_skill[i] > 0);
 
 					if (define._selected_skill[i] > 0) {
 						string spriteName = string.Format("alice_skill{0:00}_1@2x", define._selected_skill[i]);

@@ -36,7 +36,7 @@ public class UIPanelMoreGame : UIPanelBasic
 		// show. repositionNow makes the grid lay them out.
 		m_contents.gameObject.SetActive(true);
 		for(int idx = 0 ; idx < GameLogo._arrGameMoreInfos.Count ; idx++) {
-			GameDefine.iGameMoreInfo info = (GameDefine.iGameMoreInfo)GameLogo._arrGameMoreInfos[idx];
+			GameDefine.iGameMoreInfo info = GameLogo._arrGameMoreInfos[idx];
 
 			GameObject clone = (GameObject)GameObject.Instantiate(m_contents.gameObject);
 			clone.transform.parent = m_grid.transform  ;

@@ -195,8 +195,6 @@ public class UIPanelTutorial : MonoBehaviour
 			NGUITools.SetActive( runs.m_labelBreadLv.gameObject,		true );
 			NGUITools.SetActive( runs.m_labelBreadPoint.gameObject,		true );
 			NGUITools.SetActive( runs.m_sliderArmys[0].gameObject,		true );
-			NGUITools.SetActive( runs.m_gageBack[0].gameObject,			true );
-			NGUITools.SetActive( runs.m_gageSlider[0].gameObject,		true );
 			NGUITools.SetActive( runs.m_objBradeBoard,					true );
 
 			// _selected_army is 1-based, hence the -1. The create button stays hidden while bread

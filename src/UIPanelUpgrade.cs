@@ -56,8 +56,8 @@ public class UIPanelUpgrade : UIPanelBasic
 		m_explain.gameObject.SetActive(true);
 		// The current level needs cLv above 0, and the next level needs both above 0. Type 6 hides
 		// both.
-		m_strLv[0].gameObject.SetActive((type != 6 && cLv > 0 ? true : false));
-		m_strLv[1].gameObject.SetActive((type != 6 && cLv > 0 && nLv > 0 ? true : false));
+		m_strLv[0].gameObject.SetActive(type != 6 && cLv > 0);
+		m_strLv[1].gameObject.SetActive(type != 6 && cLv > 0 && nLv > 0);
 		m_strCost.gameObject.SetActive(true);
 		m_strPoint1[0].gameObject.SetActive(true);
 		m_strPoint1[1].gameObject.SetActive(true);

@@ -550,9 +550,9 @@ public class define
 	{
 		_viarate = PlayerPrefs.GetInt("viarate", 1);
 		int nVal = PlayerPrefs.GetInt("enablesound", 1);
-		_enablesound = (nVal == 1) ? true : false;
+		_enablesound = nVal == 1;
 		nVal = PlayerPrefs.GetInt("enablemusic", 1);
-		_enablemusic = (nVal == 1) ? true : false;
+		_enablemusic = nVal == 1;
 
 	}
 	
