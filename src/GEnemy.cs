@@ -891,9 +891,9 @@ public class GEnemy : GObject
 						if(s.m_chp > 0)
 						{
 							s.add_hp(m_atk);
-							GameObject HealingBoll = GameRuns.find_charobj("prefabs/healing@2x");
-							HealingBoll.transform.position	= s.gameObject.transform.position;
-							HealingBoll.SendMessage("initialize", false, SendMessageOptions.DontRequireReceiver);
+							GameObject healingBall = GameRuns.find_charobj("prefabs/healing@2x");
+							healingBall.transform.position	= s.gameObject.transform.position;
+							healingBall.SendMessage("initialize", false, SendMessageOptions.DontRequireReceiver);
 						}
 					}
 				}
@@ -945,9 +945,9 @@ public class GEnemy : GObject
 						if(s.m_chp > 0)
 						{
 							s.add_hp(m_atk);
-							GameObject HealingBoll = GameRuns.find_charobj("prefabs/healing@2x");
-							HealingBoll.transform.position	= s.gameObject.transform.position;
-							HealingBoll.SendMessage("initialize", false, SendMessageOptions.DontRequireReceiver);
+							GameObject healingBall = GameRuns.find_charobj("prefabs/healing@2x");
+							healingBall.transform.position	= s.gameObject.transform.position;
+							healingBall.SendMessage("initialize", false, SendMessageOptions.DontRequireReceiver);
 						}
 					}
 				}

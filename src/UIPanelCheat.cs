@@ -86,55 +86,55 @@ public class UIPanelCheat : UIPanelBasic {
 
 		// The input must be exactly two words; a double space makes an empty third item and the
 		// command is dropped.
-		string[] strChars  = strMessage.Split(new char[] {' '});
-		if (strChars.Length != 2)
+		string[] strWords  = strMessage.Split(new char[] {' '});
+		if (strWords.Length != 2)
 		{
 			return;
 		}
 
 		bool reload = false;
-		if (strChars[0] == "gold")
+		if (strWords[0] == "gold")
 		{
 			int checkCoin = 0;
-			if (int.TryParse(strChars[1], out checkCoin))
+			if (int.TryParse(strWords[1], out checkCoin))
 			{
 				// The number is added as-is, so a negative value removes coins.
 				define._coin += checkCoin;
 				reload = true;
 			}
 		}
-		else if (strChars[0] == "enemyhp1") { //game 플레이씬에서만 적용되는 cheat
+		else if (strWords[0] == "enemyhp1") { //game 플레이씬에서만 적용되는 cheat
 			bool checkHp1 = false;
-			if (bool.TryParse(strChars[1], out checkHp1)) {
+			if (bool.TryParse(strWords[1], out checkHp1)) {
 				// Saved to PlayerPrefs as "True" or "False" because the game scene reads it from
 				// there, not from this panel.
 				PlayerPrefs.SetString("Cheat_EnemyHp1", checkHp1.ToString());
 				OnOut();
 			}
 		}
-		else if (strChars[0] == "video") { // 개별 동영상 광고 테스트
+		else if (strWords[0] == "video") { // 개별 동영상 광고 테스트
 			GameRoom.GetRoom().LoadingWindowActivity(true); // 비디오 광고는 완료되기까지 많은 시간이 소모되므로 로딩 화면을 출력해 준다.
 
-			if (strChars[1] == "vungle") {
+			if (strWords[1] == "vungle") {
 				UnityAdsManager.Instance.ShowVungleAds(VideoCompleteSuccess, VideoCompleteFailed); 
 			}
-			else if (strChars[1] == "adcolony") {
+			else if (strWords[1] == "adcolony") {
 				UnityAdsManager.Instance.ShowAdColonyAds(VideoCompleteSuccess, VideoCompleteFailed);
 			}
-			else if (strChars[1] == "unity") {
+			else if (strWords[1] == "unity") {
 				UnityAdsManager.Instance.ShowUnityAds(VideoCompleteSuccess, VideoCompleteFailed);
 			}
-			else if (strChars[1] == "chartboost") {
+			else if (strWords[1] == "chartboost") {
 				UnityAdsManager.Instance.ShowChartboostAds(VideoCompleteSuccess, VideoCompleteFailed);
 			}
 			else {
 				// Any other word after "video" uses the default ad call with argument 0.
-				UnityAdsManager.Instance.ShowAdsVedio(0, VideoCompleteSuccess, VideoCompleteFailed); 
+				UnityAdsManager.Instance.ShowAdsVideo(0, VideoCompleteSuccess, VideoCompleteFailed); 
 			}
 
 			OnOut(); // 비디오 팝업은 방해되므로 Cheat창은 닫아준다.
 		}
-		else if (strChars[0] == "interstitial" && strChars[1] == "admob") { // AdMob 전면 광고 테스트
+		else if (strWords[0] == "interstitial" && strWords[1] == "admob") { // AdMob 전면 광고 테스트
 			AdMobManager.Instance.ShowFullPageAd(true);
 
 			OnOut();

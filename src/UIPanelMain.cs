@@ -205,7 +205,7 @@ public class UIPanelMain : UIPanelBasic
 		GameRoom.GetRoom().LoadingWindowActivity(true);
 		GameRoom.GetRoom().m_bgm.Pause();
 
-		UnityAdsManager.Instance.ShowAdsVedio(0, ShowUnityAdsVideoSuccess, ShowUnityAdsVideoFailed);
+		UnityAdsManager.Instance.ShowAdsVideo(0, ShowUnityAdsVideoSuccess, ShowUnityAdsVideoFailed);
 	}
 
 	void ShowUnityAdsVideoSuccess() {

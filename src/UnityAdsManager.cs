@@ -134,7 +134,7 @@ public class UnityAdsManager : MonoBehaviour
         }
     }
 
-    public void ShowAdsVedio(int index, VoidDelegate funcSuccess, VoidDelegate funcFailed)
+    public void ShowAdsVideo(int index, VoidDelegate funcSuccess, VoidDelegate funcFailed)
     {
         if (Application.internetReachability == NetworkReachability.NotReachable)
             return;

@@ -262,8 +262,8 @@ public class NetworkTests : GameTest
 		Assert.False(PlayerPrefs.HasKey("CggD"));
 		AdColony.OnVideoFinished(false);
 		Assert.True(PlayerPrefs.HasKey("CggD"));
-		UnityAdsManager.Instance.ShowAdsVedio(0, null, null);
-		UnityAdsManager.Instance.ShowAdsVedio(0, null, null);
+		UnityAdsManager.Instance.ShowAdsVideo(0, null, null);
+		UnityAdsManager.Instance.ShowAdsVideo(0, null, null);
 		Assert.Equal("Please, Try again tomorrow.", Text("PanelMessageBox/m_label"));
 		Assert.DoesNotMatch("Unity Ads|Chartboost|Vungle", console.ToString());
 	}
